@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace GarmeLio.Views
+{
+    public partial class ArticlePage : ContentPage
+    {
+        public ArticlePage()
+        {
+            InitializeComponent();
+        }
+    }
+}

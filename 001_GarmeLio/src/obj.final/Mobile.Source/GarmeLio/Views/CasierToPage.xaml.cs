@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace GarmeLio.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CasierToPage : ContentPage
+    {
+        public CasierToPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using SOLRELIO.GalreVik.Mobile.Common.Vmmv.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SOLRELIO.GalreVik.Mobile.Common.Views
+{
+    /// <summary>
+    /// App settings page
+    /// </summary>
+    public partial class AppSettingsPage : ContentPage
+    {
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public AppSettingsPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

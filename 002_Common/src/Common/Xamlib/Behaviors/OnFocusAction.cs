@@ -1,0 +1,9 @@
+namespace SOLRELIO.GalreVik.Mobile.Common.Xamlib.Behaviors
+{
+    public enum OnFocusAction
+    {
+        None,
+        Clear,
+        SelectAll
+    }
+}

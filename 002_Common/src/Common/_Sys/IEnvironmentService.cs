@@ -1,0 +1,7 @@
+namespace SOLRELIO.Sys
+{
+    public interface IEnvironmentService 
+    {
+        string MachineName { get; }
+    }
+}

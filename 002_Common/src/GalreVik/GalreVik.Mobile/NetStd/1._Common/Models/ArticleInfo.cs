@@ -1,0 +1,38 @@
+namespace SOLRELIO.GalreVik.Mobile.Common.Models;
+public class ArticleInfo : IArticleKeyAttrib
+{
+    public bool IsVentil => IdGroupeVentil.HasValue;
+
+    #region IArticleKeyAttrib Members
+
+    public Guid Id { get; set; }
+    public int IdePos { get; set; }
+    
+    public string RefArticle { get; set; }
+    public Guid? IdGroupeVentil { get; set; }
+
+    public bool NumSerieRequis { get; set; }
+    public bool NumLotRequis { get; set; }
+    public bool GererDLC { get; set; }
+
+
+    public string RefArtFou { get; set; }
+    public string RefArtFab { get; set; }
+    public string Libelle { get; set; }
+    public bool HasImage { get; set; }
+    public int Statut { get; set; }
+    public string Unite { get; set; }
+    public string CodeStockDef { get; set; }
+    public string CodeCasierDef { get; set; }
+    public decimal? PrixVente1 { get; set; }
+    public bool Disabled { get; set; }
+    public decimal? QuMin { get; set; }
+    public decimal? QuMax { get; set; }
+    public decimal QuStock { get; set; }
+    public decimal QuCas { get; set; }
+    #endregion
+
+    #region IArticleKey
+    public Guid IdArticle => Id;
+    #endregion
+}

@@ -1,0 +1,10 @@
+namespace SOLRELIO.GalreVik.Mobile.Common.Models;
+public class StockCasier : IStockCasier
+{
+    public string CodeStock { get; set; } = string.Empty;
+    public string CodeCasier { get; set; } = string.Empty;
+
+    public static readonly StockCasier Ignore = new() { CodeStock = "-i", CodeCasier = "-i" };
+
+    public string Text => AppHelpers.FormatHelper.CasierText(CodeStock, CodeCasier);
+}

@@ -1,0 +1,11 @@
+namespace SOLRELIO.GalreVik.Mobile.Common.Models;
+public class Ventilation : IVentilation
+{
+    public string CodeVentil1 { get; set; } = string.Empty;
+    public string CodeVentil2 { get; set; } = string.Empty;
+    public string CodeVentil3 { get; set; } = string.Empty;
+
+    public static readonly Ventilation Ignore = new() { CodeVentil1 = "-i", CodeVentil2 = "-i", CodeVentil3 = "-i" };
+
+    public string Text => AppHelpers.FormatHelper.VentilText(CodeVentil1, CodeVentil2, CodeVentil3);
+}

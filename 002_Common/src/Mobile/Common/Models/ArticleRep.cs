@@ -1,0 +1,7 @@
+namespace SOLRELIO.GalreVik.Mobile.Common.Models
+{
+    public interface IRefArticle
+    {
+        string RefArticle { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace SOLRELIO.GalreVik.Mobile.Common.Web
+{
+    public class UserResponse
+    {
+        public int Code { get; set; }
+
+        public string Message { get; set; }
+    }
+}

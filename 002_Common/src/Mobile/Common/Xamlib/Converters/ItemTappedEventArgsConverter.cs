@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace SOLRELIO.GalreVik.Mobile.Common.Xamlib.Converters
+{
+    public class ItemTappedEventArgsConverter
+    {
+        public ItemTappedEventArgsConverter() { }
+    }
+}

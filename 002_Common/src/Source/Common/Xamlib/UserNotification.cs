@@ -1,0 +1,20 @@
+using System;
+using SOLRELIO.GalreVik.Mobile.Common.Properties;
+using SOLRELIO.Sys;
+
+namespace SOLRELIO.GalreVik.Mobile.Common.Xamlib
+{
+    public static class UserNotification
+    {
+        public static string GetExceptionMessage(Exception ex)
+        {
+            var isServerEx = (ex is ServerException);
+            var exf = isServerEx ? ex.InnerException : ex;
+            if (exf is UserMessageException)
+                return exf.Message;
+            if (!isServerEx)
+                return Resources.ErrOnMobile;
+            return Resources.ErrApiRequest;
+        }
+    }
+}
