@@ -5,6 +5,11 @@ namespace SOLRELIO.Sys
 {
     public static class StringEx
     {
+        public static bool IsEmpty(this string s)
+        {
+            return string.IsNullOrEmpty(s);
+        }
+
         public static string ToTitleCase(this string s)
         {
             if (string.IsNullOrEmpty(s) || s.Length < 2)

@@ -303,7 +303,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
                 // recherche article
                 var searchInfos = await _artVentilController.SearchArticle(search, isBarCode, false, _withNegatives);
 
-                switch (searchInfos.searchStatus)
+                switch (searchInfos.response)
                 {
                     case SearchArticleResponse.Navigate:
                         return;
@@ -432,7 +432,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
                 };
 
                 // Demander à l'utilisateur
-                ISerialLot newSerialLot = await _artVentilController.EditSerialLotDialog(_idArticle, ventil, lastSerialLot, options: options);
+                ISerialLot newSerialLot = await _artVentilController.EditSerialLotDialog(_idArticle, ventil, lastSerialLot, null, options: options);
 
                 // Si l'utilisateur ok
                 if (newSerialLot != null)

@@ -232,14 +232,14 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
 
         private async Task GetDataAsync(EditSerialLotParameters editParameters)
         {
-            var list = await _proxy.GetSerialLotQuListAsync(editParameters.IdArticle, editParameters.Ventilation,
-                withVentilLotsNegatives: editParameters.Options.WithVentilLotsNegatives);
+            var list = await _proxy.GetSerialLotQuListAsync(editParameters.IdArticle, editParameters.Ventilation, null,
+                withNegatives: editParameters.Options.WithVentilLotsNegatives);
 
             
             _allItems = list ?? new List<SerialLotQu>();
 
             list = await _proxy.GetSerialLotQuListAsync(editParameters.IdArticle, editParameters.Ventilation, editParameters.StockCasier,
-                withVentilLotsNegatives: editParameters.Options.WithVentilLotsNegatives);
+                withNegatives: editParameters.Options.WithVentilLotsNegatives);
 
 
 

@@ -190,10 +190,10 @@ namespace GarmeLio.ViewModels
 				var result = await _artVentilController.SearchArticle(search, isBarCode, true, true);
 				switch (result.response)
 				{
-					case SearchArticleResponse.Canceled:
+					case SearchArticleResponse.Navigate:
 						return;
 					case SearchArticleResponse.Ok:
-						await LoadDataAsync(result.articleID);
+						await LoadDataAsync(result.artLot);
 						break;
 					case SearchArticleResponse.NotFound:
 						Message = String.Format(Resources.ErrUnknownArticle, search);
@@ -238,7 +238,7 @@ namespace GarmeLio.ViewModels
 				{
 					{ "GetVentilSerLot",  true }
 				};
-				await NavigationService.Navigate2Async(nameof(Pages.BrowseArticlesPage), parameters);
+				await NavigationService.Navigate2Async(ViewNames.BrowseArticles, parameters);
 				return;//==> deferred CanNavigate=true
 			}
 			catch (Exception ex) {
@@ -269,7 +269,7 @@ namespace GarmeLio.ViewModels
 			Message = null;
 			try
 			{
-				await NavigationService.Navigate2Async(nameof(Pages.CreateArticlePage));
+				await NavigationService.Navigate2Async(ViewNames.CreateArticle);
 			}
 			catch (Exception ex) {
 				CanNavigate = true;
@@ -387,7 +387,7 @@ namespace GarmeLio.ViewModels
 				{
 					{"SelectedStockCasierQu", selectedStockCasierQu }
 				};
-				await NavigationService.Navigate2Async(nameof(Pages.ChangeArticleStockPage), parameters);
+				await NavigationService.Navigate2Async(ViewNames.ChangeArticleStock, parameters);
 			}
 			catch (Exception ex) {
 				Message = UserNotification.GetExceptionMessage(ex);
@@ -500,7 +500,7 @@ namespace GarmeLio.ViewModels
 			try
 			{
 				_localStore.Qu = Qu.GetValueOrDefault();
-				await NavigationService.Navigate2Async(nameof(Pages.CasierFromPage));
+				await NavigationService.Navigate2Async(ViewNames.CasierFrom);
 			}
 			catch (Exception ex)
 			{
@@ -527,7 +527,7 @@ namespace GarmeLio.ViewModels
 			{
 				_scanner.OnScanDataCollected += OnScanDataCollected;
 
-				if (parameters.GetNavigationMode() == NavigationMode.Back)
+				if (parameters.GetNavigationMode() == NavigationMode.Back && !parameters.ContainsKey("ArticleLot"))
 				{
 					await ReloadDataAsync();
 					return;

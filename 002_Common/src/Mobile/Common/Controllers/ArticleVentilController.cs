@@ -100,7 +100,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Controllers
             }
 
             // Recherche de l'article
-            var articles = await _proxy.GetArticlesAsync(search, maxCount: _appSettings.FixedListMaxCount, isStrict: isBarCode, isIdOrCodeBarOnly: isBarCode, hasEntryAccess: true);
+            var articles = await _proxy.GetArticlesAsync(search, 0, _appSettings.FixedListMaxCount, isBarCode, false, true);
 
             if (articles.Count == 0)
             {

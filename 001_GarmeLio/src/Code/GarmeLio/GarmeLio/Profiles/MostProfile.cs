@@ -20,17 +20,17 @@ namespace GarmeLio.Profiles
                 .ReverseMap();
 
             CreateMap<ArticleInfo, ArticleViewModel>()
-                .ForMember(dst => dst.ImageArticle, opt => opt.MapFrom(src => SOLRELIO.GalreVik.Mobile.Common.Proxy.Instance.ImageUrl(src, "article.png")))
+                .ForMember(dst => dst.ImageArticle, opt => opt.MapFrom(src => SOLRELIO.GalreVik.Mobile.Common.ProxyBase.Instance.ImageUrl(src, "article.png")))
                 .ForMember(dst => dst.References, opt => opt.MapFrom(src => FormatHelper.References(src.RefArticle,
                     src.RefArtFou, src.RefArtFab)));
             CreateMap<ArticleInfo, ConfirmationViewModel>()
-                .ForMember(dst => dst.ImageArticle, opt => opt.MapFrom(src => SOLRELIO.GalreVik.Mobile.Common.Proxy.Instance.ImageUrl(src, "article.png")))
+                .ForMember(dst => dst.ImageArticle, opt => opt.MapFrom(src => SOLRELIO.GalreVik.Mobile.Common.ProxyBase.Instance.ImageUrl(src, "article.png")))
                 .ForMember(dst => dst.References, opt => opt.MapFrom(src => FormatHelper.References(src.RefArticle,
                     src.RefArtFou, src.RefArtFab)));
             CreateMap<LocalStore, ConfirmationViewModel>();
 
             CreateMap<ArticleInfo, ChangeArticleStockViewModel>()
-                .ForMember(dst => dst.ImageArticle, opt => opt.MapFrom(src => SOLRELIO.GalreVik.Mobile.Common.Proxy.Instance.ImageUrl(src, "article.png")))
+                .ForMember(dst => dst.ImageArticle, opt => opt.MapFrom(src => SOLRELIO.GalreVik.Mobile.Common.ProxyBase.Instance.ImageUrl(src, "article.png")))
                 .ForMember(dst => dst.References, opt => opt.MapFrom(src => FormatHelper.References(src.RefArticle,
                     src.RefArtFou, src.RefArtFab)));
             CreateMap<LocalStore, ChangeArticleStockViewModel>();

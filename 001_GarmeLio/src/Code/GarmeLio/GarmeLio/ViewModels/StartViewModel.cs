@@ -52,18 +52,18 @@ namespace GarmeLio.ViewModels
             var intention = await _signInService.ValidateEndPointUrl();
             switch (intention.Status)
             {
-                case ServerAccessStatus.Failure:
+                case ServerAccessStatus.BadVersion:
                     var parameters1 = new NavigationParameters($"Message={intention.Message}");
                     await NavigationService.Navigate2AbsAsync(ViewNames.Error, parameters1);
                     break;
 
-                case ServerAccessStatus.CouldNotConnectToServer:
+                case ServerAccessStatus.Error:
                 default:
                     var parameters2 = new NavigationParameters($"NextPage={ViewNames.Login}&Message={intention.Message}");
                     await NavigationService.Navigate2AbsAsync(ViewNames.AppSettings, parameters2);
                     break;
 
-                case ServerAccessStatus.Success:
+                case ServerAccessStatus.Valid:
                     var isSignedIn = await _signInService.TryResignInAsync();
 
                     // If we do not have a token on device, we must go sign on

@@ -1,0 +1,5 @@
+namespace GarmeLio
+{
+    public interface IRepo {
+    }
+}

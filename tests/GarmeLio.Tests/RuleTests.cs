@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using SOLRELIO.GalreVik.Mobile.Common.Models;
+using SOLRELIO.GalreVik.Mobile.Common.ViewModels;
+using SOLRELIO.Sys.Special;
+using SOLRELIO.Sys.Validation;
+using Xunit;
+
+namespace GarmeLio.Tests
+{
+    /// <summary>Rules the jobs rest on, through the project's own code.</summary>
+    public class RuleTests
+    {
+        [Theory]
+        [InlineData("3760123456784", true)]    // valid check digit: searched as a barcode
+        [InlineData("3760123456781", false)]   // wrong check digit: searched as text
+        [InlineData("376012345678", false)]    // 12 digits
+        [InlineData(null, false)]
+        public void Ean13_validation_decides_barcode_search(string text, bool valid)
+        {
+            Assert.Equal(valid, Ean13.IsValidEan13(text));
+        }
+
+        [Fact]
+        public void Dlc_is_yy_MM_dd_and_not_over_a_year_old()
+        {
+            Assert.True(DlcAttribute.IsDlc(DateTime.Today.AddMonths(6).ToString("yy/MM/dd")));
+            Assert.True(DlcAttribute.IsDlc(DateTime.Today.AddMonths(-11).ToString("yy/MM/dd")));
+            Assert.False(DlcAttribute.IsDlc(DateTime.Today.AddMonths(-13).ToString("yy/MM/dd")));
+            Assert.False(DlcAttribute.IsDlc(DateTime.Today.ToString("dd/MM/yy")));
+            Assert.True(DlcAttribute.IsDlc(""));
+        }
+
+        [Fact]
+        public async Task Infinite_list_pages_until_a_short_page()
+        {
+            var calls = new List<(string, int, int)>();
+            var behavior = new BrowseArticlesInfiniteListBehavior((search, skip, take) =>
+            {
+                calls.Add((search, skip, take));
+                var count = Math.Max(0, Math.Min(take, 25 - skip));
+                return Task.FromResult<IList<ArticleListItem>>(Enumerable.Range(skip, count).Select(i => new ArticleListItem { RefArticle = "A" + i }).ToList());
+            }, 10);
+
+            Assert.Equal(10, (await behavior.GetList("vis")).Count);
+            Assert.Equal(10, (await behavior.GetMore(10)).Count);
+            Assert.False(behavior.IsComplete);
+            Assert.Equal(5, (await behavior.GetMore(20)).Count);
+            Assert.True(behavior.IsComplete);
+            Assert.Null(await behavior.GetMore(25));
+            Assert.Equal(new[] { ("vis", 0, 10), ("vis", 10, 10), ("vis", 20, 10) }, calls);
+        }
+    }
+}
