@@ -69,6 +69,25 @@ namespace GarmeLio.Tests
 
         public string Tap(string text) => Do($"tap {N(text)}");
 
+        /// <summary>Taps the first list item whose line contains the text.</summary>
+        public string Item(string text) => Do("item " + ItemOf(text));
+
+        /// <summary>Picks the first picker item whose line contains the text.</summary>
+        public string Pick(string text) => Do("pick " + ItemOf(text));
+
+        string ItemOf(string text)
+        {
+            var owner = 0;
+            foreach (var line in Screen.Split('\n'))
+            {
+                var element = Regex.Match(line, @"^\[(\d+)\]");
+                var item = Regex.Match(line, @"^\s+>?\s*(\d+)\. (.*)$");
+                if (element.Success) owner = int.Parse(element.Groups[1].Value);
+                else if (item.Success && item.Groups[2].Value.Contains(text)) return $"{owner} {item.Groups[1].Value}";
+            }
+            throw new Xunit.Sdk.XunitException($"No item with '{text}' on the screen:\n{Screen}");
+        }
+
         public string Type(string text, string value) => Do($"type {N(text)} {value}");
 
         public string Enter(string text, string value)

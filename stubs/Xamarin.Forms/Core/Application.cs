@@ -47,8 +47,6 @@ namespace Xamarin.Forms
         public event EventHandler<ModalPoppedEventArgs> ModalPopped;
 
         protected virtual void OnStart() { }
-        protected virtual void OnSleep() { }
-        protected virtual void OnResume() { }
         internal void SendStart() => OnStart();
 
         internal Task PushModal(Page page)

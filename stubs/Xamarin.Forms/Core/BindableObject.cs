@@ -145,8 +145,6 @@ namespace Xamarin.Forms
 
         static bool IsLocal(Slot s) => s.Binding != null ? !s.Binding.FromStyle : s.IsSet && !s.FromStyle;
 
-        internal bool IsSetLocally(BindableProperty property) => _slots.TryGetValue(property, out var s) && IsLocal(s);
-
         void Changed(BindableProperty property, object old, object value)
         {
             property.Changed?.Invoke(this, old, value);

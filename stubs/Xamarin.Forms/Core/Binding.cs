@@ -1,6 +1,5 @@
 // Stand-in for Xamarin.Forms: bindings (paths with dots and indexers, modes, converters, relative sources) and value conversion.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
@@ -20,8 +19,6 @@ namespace Xamarin.Forms
     {
         public BindingMode Mode { get; set; }
         public string StringFormat { get; set; }
-        public object FallbackValue { get; set; }
-        public object TargetNullValue { get; set; }
     }
 
     public sealed class Binding : BindingBase
@@ -51,12 +48,7 @@ namespace Xamarin.Forms
 
     public sealed class RelativeBindingSource
     {
-        public RelativeBindingSource(RelativeBindingSourceMode mode, Type ancestorType = null, int ancestorLevel = 1)
-        {
-            Mode = mode;
-            AncestorType = ancestorType;
-            AncestorLevel = ancestorLevel;
-        }
+        public RelativeBindingSource(RelativeBindingSourceMode mode, Type ancestorType = null, int ancestorLevel = 1) => (Mode, AncestorType, AncestorLevel) = (mode, ancestorType, ancestorLevel);
 
         public RelativeBindingSourceMode Mode { get; }
         public Type AncestorType { get; }
@@ -76,13 +68,7 @@ namespace Xamarin.Forms
         bool _detached;
 
         internal BindingExpression(BindableObject target, BindableProperty property, Binding binding, bool fromStyle)
-        {
-            _target = target;
-            _property = property;
-            _binding = binding;
-            FromStyle = fromStyle;
-            _steps = ParsePath(binding.Path);
-        }
+            => (_target, _property, _binding, FromStyle, _steps) = (target, property, binding, fromStyle, ParsePath(binding.Path));
 
         internal bool FromStyle { get; }
         internal bool UsesAncestor => _binding.Source is RelativeBindingSource r && r.Mode >= RelativeBindingSourceMode.FindAncestor
@@ -164,7 +150,7 @@ namespace Xamarin.Forms
                 return;
             }
             object result;
-            if (!resolved) result = _binding.FallbackValue ?? _property.DefaultValue;
+            if (!resolved) result = _property.DefaultValue;
             else if (!TryConvertForTarget(value, out result)) return;
             if (!ValueConverter.TryConvert(result, _property.ReturnType, out result)) return;
             _target.SetValueCore(_property, result, FromStyle, this);
@@ -179,7 +165,6 @@ namespace Xamarin.Forms
                     result = _binding.Converter.Convert(result, _property.ReturnType, _binding.ConverterParameter, CultureInfo.CurrentUICulture);
                 if (_binding.StringFormat != null)
                     result = string.Format(CultureInfo.CurrentCulture, _binding.StringFormat, result);
-                result ??= _binding.TargetNullValue;
                 return true;
             }
             catch (Exception ex)
@@ -203,15 +188,13 @@ namespace Xamarin.Forms
                 var value = _target.GetValue(_property);
                 if (_binding.Converter != null)
                     value = _binding.Converter.ConvertBack(value, destType, _binding.ConverterParameter, CultureInfo.CurrentUICulture);
-                if (!ValueConverter.TryConvert(value, destType, out value)) return;
-                if (member is PropertyInfo prop && prop.CanWrite)
-                    prop.SetValue(_owner, value, prop.GetIndexParameters().Length == 1 ? new[] { IndexArgument(prop, last) } : null);
-                else if (_owner is IList list && member == null)
-                    list[int.Parse(last.Trim('[', ']'), CultureInfo.InvariantCulture)] = value;
+                // like Xamarin.Forms, a value the source property cannot take is dropped
+                if (!ValueConverter.TryConvert(value, destType, out value) || !(member is PropertyInfo prop) || !prop.CanWrite) return;
+                prop.SetValue(_owner, value, prop.GetIndexParameters().Length == 1 ? new[] { IndexArgument(prop, last) } : null);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // like Xamarin.Forms: a value the source does not take is dropped
+                Dispatcher.Report(ex is TargetInvocationException t ? t.InnerException : ex);
             }
         }
 

@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Xamarin.Forms.Platform.Text;
 using Xamarin.Forms.Xaml;
 
 namespace Xamarin.Forms
@@ -83,11 +82,7 @@ namespace Xamarin.Forms
     {
         readonly Action<T> _added, _removed;
 
-        internal ElementCollection(Action<T> added, Action<T> removed = null)
-        {
-            _added = added;
-            _removed = removed;
-        }
+        internal ElementCollection(Action<T> added, Action<T> removed = null) => (_added, _removed) = (added, removed);
 
         protected override void InsertItem(int index, T item) { base.InsertItem(index, item); _added(item); }
         protected override void RemoveItem(int index) { var item = this[index]; base.RemoveItem(index); _removed?.Invoke(item); }
@@ -103,11 +98,7 @@ namespace Xamarin.Forms
 
     public class FocusEventArgs : EventArgs
     {
-        public FocusEventArgs(VisualElement visualElement, bool isFocused)
-        {
-            VisualElement = visualElement;
-            IsFocused = isFocused;
-        }
+        public FocusEventArgs(VisualElement visualElement, bool isFocused) => (VisualElement, IsFocused) = (visualElement, isFocused);
 
         public VisualElement VisualElement { get; }
         public bool IsFocused { get; }
@@ -126,9 +117,7 @@ namespace Xamarin.Forms
         public static readonly BindableProperty BackgroundColorProperty = Look("BackgroundColor", typeof(Color)), TextColorProperty = Look("TextColor", typeof(Color)),
             PlaceholderColorProperty = Look("PlaceholderColor", typeof(Color)), BorderColorProperty = Look("BorderColor", typeof(Color)),
             SeparatorColorProperty = Look("SeparatorColor", typeof(Color)), ColorProperty = Look("Color", typeof(Color)),
-            TitleColorProperty = Look("TitleColor", typeof(Color)), OnColorProperty = Look("OnColor", typeof(Color)),
-            ThumbColorProperty = Look("ThumbColor", typeof(Color)), BarBackgroundColorProperty = Look("BarBackgroundColor", typeof(Color)),
-            BarTextColorProperty = Look("BarTextColor", typeof(Color)),
+            BarBackgroundColorProperty = Look("BarBackgroundColor", typeof(Color)), BarTextColorProperty = Look("BarTextColor", typeof(Color)),
             MarginProperty = Look("Margin", typeof(Thickness)), PaddingProperty = Look("Padding", typeof(Thickness));
         public static readonly BindableProperty FontSizeProperty = Look("FontSize"), FontAttributesProperty = Look("FontAttributes"),
             FontFamilyProperty = Look("FontFamily"), HorizontalOptionsProperty = Look("HorizontalOptions"), VerticalOptionsProperty = Look("VerticalOptions"),
@@ -138,17 +127,10 @@ namespace Xamarin.Forms
             OrientationProperty = Look("Orientation"), RowSpacingProperty = Look("RowSpacing"), ColumnSpacingProperty = Look("ColumnSpacing"),
             HasUnevenRowsProperty = Look("HasUnevenRows"), RowHeightProperty = Look("RowHeight"), SeparatorVisibilityProperty = Look("SeparatorVisibility"),
             CachingStrategyProperty = Look("CachingStrategy"), AlignItemsProperty = Look("AlignItems"), JustifyContentProperty = Look("JustifyContent"),
-            DirectionProperty = Look("Direction"), WrapProperty = Look("Wrap"), StyleClassProperty = Look("StyleClass"), AspectProperty = Look("Aspect"),
-            HeightRequestProperty = Look("HeightRequest"), WidthRequestProperty = Look("WidthRequest"),
-            MinimumHeightRequestProperty = Look("MinimumHeightRequest"), MinimumWidthRequestProperty = Look("MinimumWidthRequest"),
-            ItemsLayoutProperty = Look("ItemsLayout"), ItemSizingStrategyProperty = Look("ItemSizingStrategy"), FlowDirectionProperty = Look("FlowDirection"),
-            CharacterSpacingProperty = Look("CharacterSpacing"), LineHeightProperty = Look("LineHeight"), TextDecorationsProperty = Look("TextDecorations"),
-            IsClippedToBoundsProperty = Look("IsClippedToBounds"), RotationProperty = Look("Rotation"), ScaleProperty = Look("Scale"),
-            TranslationXProperty = Look("TranslationX"), TranslationYProperty = Look("TranslationY"), InputTransparentProperty = Look("InputTransparent"),
-            ClearButtonVisibilityProperty = Look("ClearButtonVisibility"), IsSpellCheckEnabledProperty = Look("IsSpellCheckEnabled"),
-            IsTextPredictionEnabledProperty = Look("IsTextPredictionEnabled"), ReturnTypeProperty = Look("ReturnType");
+            StyleClassProperty = Look("StyleClass"), AspectProperty = Look("Aspect"), HeightRequestProperty = Look("HeightRequest"),
+            WidthRequestProperty = Look("WidthRequest"), MinimumHeightRequestProperty = Look("MinimumHeightRequest");
 
-        internal static VisualElement FocusedElement { get; private set; }
+        internal static VisualElement FocusedElement { get; set; }
         ResourceDictionary _resources;
 
         public VisualElement()
@@ -265,11 +247,9 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(TapGestureRecognizer));
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(TapGestureRecognizer));
-        public static readonly BindableProperty NumberOfTapsRequiredProperty = BindableProperty.Create(nameof(NumberOfTapsRequired), typeof(int), typeof(TapGestureRecognizer), 1);
 
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-        public int NumberOfTapsRequired { get => (int)GetValue(NumberOfTapsRequiredProperty); set => SetValue(NumberOfTapsRequiredProperty, value); }
 
         public event EventHandler Tapped;
 

@@ -103,21 +103,13 @@ namespace Xamarin.Forms
     [TypeConverter(typeof(GridLengthTypeConverter))]
     public struct GridLength
     {
-        public GridLength(double value, GridUnitType type = GridUnitType.Absolute)
-        {
-            Value = value;
-            GridUnitType = type;
-        }
+        public GridLength(double value, GridUnitType type = GridUnitType.Absolute) => (Value, GridUnitType) = (value, type);
 
         public double Value { get; }
         public GridUnitType GridUnitType { get; }
-        public bool IsAbsolute => GridUnitType == GridUnitType.Absolute;
-        public bool IsAuto => GridUnitType == GridUnitType.Auto;
-        public bool IsStar => GridUnitType == GridUnitType.Star;
         public static GridLength Auto => new GridLength(1, GridUnitType.Auto);
         public static GridLength Star => new GridLength(1, GridUnitType.Star);
         public static implicit operator GridLength(double absoluteValue) => new GridLength(absoluteValue);
-        public override string ToString() => IsAuto ? "Auto" : IsStar ? Value.ToString(CultureInfo.InvariantCulture) + "*" : Value.ToString(CultureInfo.InvariantCulture);
     }
 
     public sealed class GridLengthTypeConverter : TypeConverter

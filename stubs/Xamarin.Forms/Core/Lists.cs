@@ -41,12 +41,7 @@ namespace Xamarin.Forms
 
     public class ItemTappedEventArgs : EventArgs
     {
-        public ItemTappedEventArgs(object group, object item, int itemIndex)
-        {
-            Group = group;
-            Item = item;
-            ItemIndex = itemIndex;
-        }
+        public ItemTappedEventArgs(object group, object item, int itemIndex) => (Group, Item, ItemIndex) = (group, item, itemIndex);
 
         public object Group { get; }
         public object Item { get; }
@@ -55,11 +50,7 @@ namespace Xamarin.Forms
 
     public class SelectedItemChangedEventArgs : EventArgs
     {
-        public SelectedItemChangedEventArgs(object selectedItem, int selectedItemIndex)
-        {
-            SelectedItem = selectedItem;
-            SelectedItemIndex = selectedItemIndex;
-        }
+        public SelectedItemChangedEventArgs(object selectedItem, int selectedItemIndex) => (SelectedItem, SelectedItemIndex) = (selectedItem, selectedItemIndex);
 
         public object SelectedItem { get; }
         public int SelectedItemIndex { get; }
@@ -67,11 +58,7 @@ namespace Xamarin.Forms
 
     public class ItemVisibilityEventArgs : EventArgs
     {
-        public ItemVisibilityEventArgs(object item, int itemIndex)
-        {
-            Item = item;
-            ItemIndex = itemIndex;
-        }
+        public ItemVisibilityEventArgs(object item, int itemIndex) => (Item, ItemIndex) = (item, itemIndex);
 
         public object Item { get; }
         public int ItemIndex { get; }
@@ -80,10 +67,9 @@ namespace Xamarin.Forms
     public class SelectionChangedEventArgs : EventArgs
     {
         public SelectionChangedEventArgs(object previousSelection, object currentSelection)
-        {
-            PreviousSelection = previousSelection == null ? new object[0] : new[] { previousSelection };
-            CurrentSelection = currentSelection == null ? new object[0] : new[] { currentSelection };
-        }
+            => (PreviousSelection, CurrentSelection) = (AsList(previousSelection), AsList(currentSelection));
+
+        static IReadOnlyList<object> AsList(object item) => item == null ? new object[0] : new[] { item };
 
         public IReadOnlyList<object> PreviousSelection { get; }
         public IReadOnlyList<object> CurrentSelection { get; }

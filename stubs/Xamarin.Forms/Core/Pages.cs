@@ -111,7 +111,6 @@ namespace Xamarin.Forms
     public class NavigationPage : Page
     {
         public static readonly BindableProperty HasNavigationBarProperty = BindableProperty.CreateAttached("HasNavigationBar", typeof(bool), typeof(NavigationPage), true);
-        public static readonly BindableProperty HasBackButtonProperty = BindableProperty.CreateAttached("HasBackButton", typeof(bool), typeof(NavigationPage), true);
 
         readonly List<Page> _stack = new List<Page>();
 
@@ -128,8 +127,6 @@ namespace Xamarin.Forms
 
         public static bool GetHasNavigationBar(BindableObject page) => (bool)page.GetValue(HasNavigationBarProperty);
         public static void SetHasNavigationBar(BindableObject page, bool value) => page.SetValue(HasNavigationBarProperty, value);
-        public static bool GetHasBackButton(BindableObject page) => (bool)page.GetValue(HasBackButtonProperty);
-        public static void SetHasBackButton(BindableObject page, bool value) => page.SetValue(HasBackButtonProperty, value);
 
         public Task PushAsync(Page page) => PushAsync(page, true);
 
@@ -249,6 +246,12 @@ namespace Xamarin.Forms
         internal string Message { get; private set; }
         internal string Cancel { get; private set; }
         internal IReadOnlyList<string> Buttons { get; private set; }
+
+        // a new platform starts with no alert of an earlier app open
+        internal static void Reset()
+        {
+            lock (OpenRequests) OpenRequests.Clear();
+        }
 
         internal static AlertRequest Top
         {

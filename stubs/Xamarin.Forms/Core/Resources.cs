@@ -73,7 +73,6 @@ namespace Xamarin.Forms
         public Type TargetType { get; set; }
         public Style BasedOn { get; set; }
         public bool ApplyToDerivedTypes { get; set; }
-        public bool CanCascade { get; set; }
         public IList<Setter> Setters { get; } = new List<Setter>();
         // triggers only change looks here: kept without effect
         public IList<TriggerBase> Triggers { get; } = new List<TriggerBase>();

@@ -33,15 +33,11 @@ namespace Xamarin.Forms
     }
 
     [TypeConverter(typeof(ColorTypeConverter))]
-    public readonly struct Color : IEquatable<Color>
+    public readonly struct Color
     {
         readonly bool _isSet;
 
-        public Color(double r, double g, double b, double a = 1)
-        {
-            R = r; G = g; B = b; A = a;
-            _isSet = true;
-        }
+        public Color(double r, double g, double b, double a = 1) => (R, G, B, A, _isSet) = (r, g, b, a, true);
 
         public double R { get; }
         public double G { get; }
@@ -56,20 +52,7 @@ namespace Xamarin.Forms
         public static Color Red => FromRgb(255, 0, 0);
         public static Color Green => FromRgb(0, 128, 0);
         public static Color Blue => FromRgb(0, 0, 255);
-        public static Color Yellow => FromRgb(255, 255, 0);
-        public static Color Orange => FromRgb(255, 165, 0);
-        public static Color Purple => FromRgb(128, 0, 128);
-        public static Color Pink => FromRgb(255, 192, 203);
-        public static Color Brown => FromRgb(165, 42, 42);
         public static Color Gray => FromRgb(128, 128, 128);
-        public static Color LightGray => FromRgb(211, 211, 211);
-        public static Color DarkGray => FromRgb(169, 169, 169);
-        public static Color Silver => FromRgb(192, 192, 192);
-        public static Color Navy => FromRgb(0, 0, 128);
-        public static Color Teal => FromRgb(0, 128, 128);
-        public static Color Lime => FromRgb(0, 255, 0);
-        public static Color Maroon => FromRgb(128, 0, 0);
-        public static Color Accent => FromRgb(0x33, 0x99, 0xFF);
 
         public static Color FromRgb(int r, int g, int b) => FromRgba(r, g, b, 255);
         public static Color FromRgba(int r, int g, int b, int a) => new Color(r / 255.0, g / 255.0, b / 255.0, a / 255.0);
@@ -88,11 +71,6 @@ namespace Xamarin.Forms
         public string ToHex() => IsDefault ? "Default"
             : $"#{(int)(A * 255):X2}{(int)(R * 255):X2}{(int)(G * 255):X2}{(int)(B * 255):X2}";
 
-        public bool Equals(Color other) => _isSet == other._isSet && R == other.R && G == other.G && B == other.B && A == other.A;
-        public override bool Equals(object obj) => obj is Color c && Equals(c);
-        public override int GetHashCode() => HashCode.Combine(R, G, B, A, _isSet);
-        public static bool operator ==(Color a, Color b) => a.Equals(b);
-        public static bool operator !=(Color a, Color b) => !a.Equals(b);
         public override string ToString() => ToHex();
     }
 
@@ -115,10 +93,7 @@ namespace Xamarin.Forms
         public Thickness(double uniformSize) : this(uniformSize, uniformSize, uniformSize, uniformSize) { }
         public Thickness(double horizontalSize, double verticalSize) : this(horizontalSize, verticalSize, horizontalSize, verticalSize) { }
 
-        public Thickness(double left, double top, double right, double bottom)
-        {
-            Left = left; Top = top; Right = right; Bottom = bottom;
-        }
+        public Thickness(double left, double top, double right, double bottom) => (Left, Top, Right, Bottom) = (left, top, right, bottom);
 
         public double Left { get; set; }
         public double Top { get; set; }
@@ -255,20 +230,6 @@ namespace Xamarin.Forms
         public static bool IsInvokeRequired => Dispatcher.Current != null && !Dispatcher.Current.CheckAccess();
 
         public static void BeginInvokeOnMainThread(Action action) => Dispatcher.BeginInvoke(action);
-
-        public static Task InvokeOnMainThreadAsync(Action action)
-            => InvokeOnMainThreadAsync(() => { action(); return Task.CompletedTask; });
-
-        public static Task InvokeOnMainThreadAsync(Func<Task> funcTask)
-        {
-            var done = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
-            BeginInvokeOnMainThread(async () =>
-            {
-                try { await funcTask(); done.SetResult(true); }
-                catch (Exception ex) { done.SetException(ex); }
-            });
-            return done.Task;
-        }
     }
 
     public enum DependencyFetchTarget { GlobalInstance, NewInstance }

@@ -23,6 +23,8 @@ namespace Xamarin.Forms.Platform.Text
             Dispatcher = new Dispatcher();
             Dispatcher.UnhandledException += ex => { lock (_errors) _errors.Add($"! {ex.GetType().Name}: {ex.Message}"); };
             Current = this;
+            AlertRequest.Reset();
+            VisualElement.FocusedElement = null;
         }
 
         public static TextPlatform Current { get; private set; }
@@ -115,7 +117,7 @@ namespace Xamarin.Forms.Platform.Text
                 case "help": return Help + (_commands.Count > 0 ? " | " + string.Join(" | ", _commands.Keys) : "");
                 case "type":
                     var entry = Target<Entry>(n, "an entry");
-                    if (!entry.IsEnabled || entry.IsReadOnly) throw new CommandError($"{n} is disabled");
+                    if (!entry.IsEnabled) throw new CommandError($"{n} is disabled");
                     entry.Focus();
                     entry.Text = rest;
                     return null;
@@ -313,7 +315,7 @@ namespace Xamarin.Forms.Platform.Text
                 case Entry entry:
                     var text = entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text;
                     Line(sb, entry, $"entry \"{text}\"" + (string.IsNullOrEmpty(entry.Placeholder) ? "" : $" ({entry.Placeholder})")
-                        + (entry.IsFocused ? " (focused)" : "") + Disabled(entry.IsEnabled && !entry.IsReadOnly));
+                        + (entry.IsFocused ? " (focused)" : "") + Disabled(entry.IsEnabled));
                     return;
                 case Button button:
                     Line(sb, button, "button " + ButtonText(button) + Disabled(button.IsEnabled));
@@ -375,7 +377,7 @@ namespace Xamarin.Forms.Platform.Text
             return string.Join(" | ", parts);
         }
 
-        static string ButtonText(Button b) => !string.IsNullOrEmpty(b.Text) ? OneLine(b.Text) : (b.ImageSource ?? b.Image)?.ToString() ?? "";
+        static string ButtonText(Button b) => !string.IsNullOrEmpty(b.Text) ? OneLine(b.Text) : b.Image?.ToString() ?? "";
 
         static string Disabled(bool enabled) => enabled ? "" : " (disabled)";
 

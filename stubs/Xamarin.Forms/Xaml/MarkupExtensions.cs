@@ -1,9 +1,7 @@
 // Stand-in for Xamarin.Forms.Xaml: XAML attributes, service interfaces and the built-in markup extensions.
 using System;
-using System.Linq;
 using System.Reflection;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 [assembly: XmlnsDefinition("http://xamarin.com/schemas/2014/forms", "Xamarin.Forms")]
 [assembly: XmlnsDefinition("http://xamarin.com/schemas/2014/forms", "Xamarin.Forms.Xaml")]
@@ -16,11 +14,7 @@ namespace Xamarin.Forms
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
     public sealed class XmlnsDefinitionAttribute : Attribute
     {
-        public XmlnsDefinitionAttribute(string xmlNamespace, string clrNamespace)
-        {
-            XmlNamespace = xmlNamespace;
-            ClrNamespace = clrNamespace;
-        }
+        public XmlnsDefinitionAttribute(string xmlNamespace, string clrNamespace) => (XmlNamespace, ClrNamespace) = (xmlNamespace, clrNamespace);
 
         public string XmlNamespace { get; }
         public string ClrNamespace { get; }
@@ -96,11 +90,9 @@ namespace Xamarin.Forms.Xaml
         public object ConverterParameter { get; set; }
         public string StringFormat { get; set; }
         public object Source { get; set; }
-        public object FallbackValue { get; set; }
-        public object TargetNullValue { get; set; }
 
         public BindingBase ProvideValue(IServiceProvider serviceProvider)
-            => new Binding(Path, Mode, Converter, ConverterParameter, StringFormat, Source) { FallbackValue = FallbackValue, TargetNullValue = TargetNullValue };
+            => new Binding(Path, Mode, Converter, ConverterParameter, StringFormat, Source);
 
         object IMarkupExtension.ProvideValue(IServiceProvider serviceProvider) => ProvideValue(serviceProvider);
     }

@@ -81,7 +81,7 @@ namespace Xamarin.Forms.Xaml
             foreach (var attr in attributes)
             {
                 var ns = attr.Name.Namespace == XNamespace.None ? node.GetDefaultNamespace() : attr.Name.Namespace;
-                var member = ResolveMember(instance, attr.Name.LocalName, ns, attr, scope);
+                var member = ResolveMember(type, instance, attr.Name.LocalName, ns, attr);
                 Assign(instance, member, Evaluate(attr.Value, instance, member, attr, scope, names), attr);
             }
 
@@ -98,7 +98,7 @@ namespace Xamarin.Forms.Xaml
             else if (content.Count > 0 || text.Length > 0)
             {
                 if (contentName == null) throw Error(node, $"{type.Name} has no content property");
-                var member = ResolveMember(instance, contentName, node.Name.Namespace, node, scope);
+                var member = ResolveMember(type, instance, contentName, node.Name.Namespace, node);
                 if (content.Count == 0) Assign(instance, member, ConvertString(text, member.ConvertType, node, member), node);
                 else AssignChildren(instance, member, content.Select(c => (c, Build(c, scope, names))).ToList(), node);
             }
@@ -129,6 +129,7 @@ namespace Xamarin.Forms.Xaml
         {
             var content = node.Elements().ToList();
             if (content.Count != 1) throw Error(node, "A DataTemplate holds exactly one element");
+            CheckNames(content[0]);
             return new DataTemplate(() =>
             {
                 var templateNames = new NameScope(names);
@@ -136,6 +137,23 @@ namespace Xamarin.Forms.Xaml
                 if (result is Element element) element.NameScope = templateNames;
                 return result;
             });
+        }
+
+        // the element and attribute names of a template are checked when the XAML loads, as Xamarin.Forms does
+        void CheckNames(XElement node)
+        {
+            var type = ResolveElementType(node);
+            foreach (var attr in node.Attributes().Where(a => !a.IsNamespaceDeclaration && a.Name.Namespace != X))
+                ResolveMember(type, null, attr.Name.LocalName, attr.Name.Namespace == XNamespace.None ? node.GetDefaultNamespace() : attr.Name.Namespace, attr);
+            foreach (var child in node.Elements())
+            {
+                if (!child.Name.LocalName.Contains('.')) CheckNames(child);
+                else
+                {
+                    ResolveMember(type, null, child.Name.LocalName, child.Name.Namespace, child);
+                    foreach (var value in child.Elements()) CheckNames(value);
+                }
+            }
         }
 
         void AddResource(ResourceDictionary dictionary, XElement node, object value)
@@ -171,7 +189,7 @@ namespace Xamarin.Forms.Xaml
 
         void SetPropertyElement(object instance, XElement node, Scope scope, NameScope names)
         {
-            var member = ResolveMember(instance, node.Name.LocalName, node.Name.Namespace, node, scope);
+            var member = ResolveMember(instance.GetType(), instance, node.Name.LocalName, node.Name.Namespace, node);
             var elements = node.Elements().ToList();
             if (elements.Count == 0)
                 Assign(instance, member, ConvertString(node.Value.Trim(), member.ConvertType, node, member), node);
@@ -218,16 +236,15 @@ namespace Xamarin.Forms.Xaml
         }
 
         // "Name", "Owner.Name" (an attached property, or a property element of the instance's own type)
-        Member ResolveMember(object instance, string local, XNamespace ns, XObject node, Scope scope)
+        Member ResolveMember(Type type, object instance, string local, XNamespace ns, XObject node)
         {
-            var type = instance.GetType();
             var name = local;
             var dot = local.IndexOf('.');
             if (dot > 0)
             {
                 var owner = ResolveType(ns.NamespaceName, local.Substring(0, dot), null, node);
                 name = local.Substring(dot + 1);
-                if (!owner.IsInstanceOfType(instance))
+                if (!owner.IsAssignableFrom(type))
                 {
                     var attached = owner.GetField(name + "Property", StaticFlags)?.GetValue(null) as BindableProperty
                         ?? throw Error(node, $"No attached property {name} found on {owner.Name}");
@@ -240,7 +257,7 @@ namespace Xamarin.Forms.Xaml
                 throw Error(node, $"No property, bindable property, or event found for '{name}' on {type.Name}");
             var member = new Member { Name = name, Property = property, Clr = clr, Type = property?.ReturnType ?? clr.PropertyType };
             member.ConvertType = member.Type;
-            if (name == "Value" && (instance is Setter || instance is Trigger))
+            if (name == "Value" && instance != null && (instance is Setter || instance is Trigger))
             {
                 member.ConvertType = ((instance as Setter)?.Property ?? (instance as Trigger)?.Property)?.ReturnType
                     ?? throw Error(node, "Property must be set before Value");

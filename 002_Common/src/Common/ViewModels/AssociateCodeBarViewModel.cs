@@ -391,6 +391,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
                     this.SetVentil(newVentil);
                     CalculateProps();
                 }
+                CanNavigate = true;
             }
             catch (Exception ex)
             {
@@ -440,6 +441,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
                     this.SetSerialLot(newSerialLot);
                     CalculateProps();
                 }
+                CanNavigate = true;
             }
             catch (Exception ex)
             {

@@ -311,6 +311,7 @@ namespace GarmeLio.ViewModels
 					CalculateProps();
 					await LoadArtInfoStock();
 				}
+				CanNavigate = true;
 			}
 			catch (Exception ex) {
 				CanNavigate = true;
@@ -358,6 +359,7 @@ namespace GarmeLio.ViewModels
 					CalculateProps();
 					await LoadArtInfoStock();
 				}
+				CanNavigate = true;
 			}
 			catch (Exception ex) {
 				CanNavigate = true;
