@@ -7,6 +7,8 @@ using GalreVikApi;
 using GarmeLio.Example;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
+using Prism.Ioc;
+using Prism.Navigation;
 using Xamarin.Forms.Platform.Text;
 using Xunit;
 
@@ -95,6 +97,14 @@ namespace GarmeLio.Tests
             var n = N(text);
             Do($"type {n} {value}");
             return Do($"enter {n}");
+        }
+
+        /// <summary>Navigates from the current page, as a view model would.</summary>
+        public string Navigate(string name, INavigationParameters parameters)
+        {
+            _platform.Dispatcher.Invoke(() => ContainerLocator.Container.Resolve<INavigationService>().NavigateAsync(name, parameters));
+            _platform.WaitIdle();
+            return Screen = _platform.Screen();
         }
 
         public void Dispose()
