@@ -34,7 +34,7 @@ namespace GarmeLio.Tests
             device.Pick("Taille / Couleur");
             Assert.Contains("picker Taille", device.Screen);
             device.Tap("button Enregistrer");
-            Assert.Contains("=== Créer un article ===", device.Screen);
+            Assert.Contains("La ventilation « Taille » est obligatoire", device.Screen);
 
             device.Pick("Grand (L)");
             device.Pick("Bleu (BLEU)");

@@ -107,6 +107,18 @@ namespace GarmeLio.Tests
             return Screen = _platform.Screen();
         }
 
+        /// <summary>Builds an element on the UI thread and shows a page as the main page; returns the page's title line.</summary>
+        public string Show(Func<object> create)
+        {
+            object element = null;
+            _platform.Dispatcher.Invoke(() => element = create());
+            _platform.WaitIdle();
+            if (element is not Xamarin.Forms.Page page) return null;
+            _platform.Dispatcher.Invoke(() => Xamarin.Forms.Application.Current.MainPage = page);
+            Screen = _platform.Screen();
+            return Screen.Split('\n')[0].Trim('=', ' ');
+        }
+
         public void Dispose()
         {
             _platform.Dispose();

@@ -79,8 +79,9 @@ namespace GarmeLio.Tests
             device.Tap("button Confirmer");
             Assert.Contains("=== Article ===", device.Screen);
             Assert.Contains("list (empty)", device.Screen);
-            Assert.Equal(110, QuCas(device, "VIS-M6", "01", "A1"));
-            Assert.Equal(5, QuCas(device, "VIS-M6", "02", "C2"));
+            device.Enter("(Rechercher un article)", "VIS-M6");
+            Assert.Contains("01 | A1 | check.png | 110", device.Screen);
+            Assert.Contains("02 | C2 | 5", device.Screen);
             device.Do("back");
             Assert.Contains("=== Mouvement de stocks ===", device.Screen);
         }

@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Globalization;
+using SOLRELIO.GalreVik.Mobile.Common.AppHelpers;
+using SOLRELIO.GalreVik.Mobile.Common.Formatters;
 using SOLRELIO.GalreVik.Mobile.Common.Models;
 using SOLRELIO.GalreVik.Mobile.Common.ViewModels;
 using SOLRELIO.Sys.Special;
@@ -31,6 +34,25 @@ namespace GarmeLio.Tests
             Assert.False(DlcAttribute.IsDlc(DateTime.Today.AddMonths(-13).ToString("yy/MM/dd")));
             Assert.False(DlcAttribute.IsDlc(DateTime.Today.ToString("dd/MM/yy")));
             Assert.True(DlcAttribute.IsDlc(""));
+        }
+
+        [Theory]
+        [InlineData("12", "fr-FR", "12")]
+        [InlineData("2,50", "fr-FR", "2.5")]      // the quantity entry's text, in the phone's culture
+        [InlineData("3.0", "en-US", "3")]
+        [InlineData("-", "fr-FR", null)]
+        [InlineData("", "fr-FR", null)]
+        public void Number_binder_gives_the_quantity_typed(string typed, string culture, string expected)
+        {
+            Assert.Equal(expected, new NumberBinder().ConvertBack(typed, typeof(decimal?), null, new CultureInfo(culture)));
+        }
+
+        [Fact]
+        public void Casier_text_names_unclassified_stock()
+        {
+            Assert.Equal("01 • A1", FormatHelper.CasierText("01", "A1"));
+            Assert.Equal("01 • Non classé", FormatHelper.CasierText("01", null));
+            Assert.Equal("Non classé", FormatHelper.CasierText(null, "A1"));
         }
 
         [Fact]
