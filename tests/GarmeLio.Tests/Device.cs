@@ -27,14 +27,15 @@ namespace GarmeLio.Tests
         readonly WebApplication _server;
         readonly TextPlatform _platform;
         readonly StringWriter _output = new StringWriter();
+        readonly string _home;
 
         public Device(Settings settings = Settings.SignedIn, params string[] serverArgs)
         {
-            _server = GalreVikServer.Build(new[] { "--urls", "http://127.0.0.1:0" }.Concat(serverArgs).ToArray());
+            _server = GalreVikServer.Build(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default=Warning" }.Concat(serverArgs).ToArray());
             _server.StartAsync().GetAwaiter().GetResult();
             Url = _server.Urls.First();
 
-            var home = Directory.CreateTempSubdirectory("garmelio-").FullName;
+            var home = _home = Directory.CreateTempSubdirectory("garmelio-").FullName;
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
             if (settings != Settings.None)
             {
@@ -123,6 +124,7 @@ namespace GarmeLio.Tests
         {
             _platform.Dispose();
             _server.StopAsync().GetAwaiter().GetResult();
+            Directory.Delete(_home, true);
         }
     }
 }
