@@ -22,7 +22,6 @@ namespace Prism.Ioc
     {
         IContainerRegistry RegisterInstance(Type type, object instance);
         IContainerRegistry RegisterSingleton(Type from, Type to);
-        IContainerRegistry Register(Type from, Type to);
     }
 
     public interface IContainerExtension : IContainerProvider, IContainerRegistry { }
@@ -42,8 +41,6 @@ namespace Prism.Ioc
         public IContainerRegistry RegisterInstance(Type type, object instance) => Add(new ServiceDescriptor(type, instance));
 
         public IContainerRegistry RegisterSingleton(Type from, Type to) => Add(new ServiceDescriptor(from, _ => Construct(to), ServiceLifetime.Singleton));
-
-        public IContainerRegistry Register(Type from, Type to) => Add(new ServiceDescriptor(from, _ => Construct(to), ServiceLifetime.Transient));
 
         IContainerRegistry Add(ServiceDescriptor descriptor)
         {
@@ -76,8 +73,6 @@ namespace Prism.Ioc
         public static IContainerRegistry RegisterSingleton<T>(this IContainerRegistry registry) => registry.RegisterSingleton(typeof(T), typeof(T));
 
         public static IContainerRegistry RegisterSingleton<TFrom, TTo>(this IContainerRegistry registry) where TTo : TFrom => registry.RegisterSingleton(typeof(TFrom), typeof(TTo));
-
-        public static IContainerRegistry Register<TFrom, TTo>(this IContainerRegistry registry) where TTo : TFrom => registry.Register(typeof(TFrom), typeof(TTo));
 
         public static IContainerRegistry RegisterForNavigation<TView>(this IContainerRegistry registry, string name = null) where TView : Page
         {

@@ -17,7 +17,6 @@ namespace Prism.Navigation
     public interface INavigationParameters : IEnumerable<KeyValuePair<string, object>>
     {
         int Count { get; }
-        IEnumerable<string> Keys { get; }
         void Add(string key, object value);
         bool ContainsKey(string key);
         T GetValue<T>(string key);

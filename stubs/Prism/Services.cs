@@ -45,9 +45,6 @@ namespace Prism.Services.Dialogs
 
     public class DialogParameters : ParametersBase, IDialogParameters
     {
-        public DialogParameters() { }
-
-        public DialogParameters(string query) : base(query) { }
     }
 
     public interface IDialogResult
