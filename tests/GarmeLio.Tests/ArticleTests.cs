@@ -7,17 +7,10 @@ namespace GarmeLio.Tests
     /// <summary>Jobs 5-9: the article page.</summary>
     public class ArticleTests
     {
-        static Device OnArticlePage()
-        {
-            var device = new Device();
-            device.Tap("button Démarrer");
-            return device;
-        }
-
         [Fact]
         public void Search_by_reference_or_lot_barcode_and_scan_again()
         {
-            using var device = OnArticlePage();
+            using var device = Device.OnArticlePage();
             device.Enter("(Rechercher un article)", "VIS-M6");
             Assert.Contains("=== VIS-M6 ===", device.Screen);
             Assert.Contains("Vis métal M6x20", device.Screen);
@@ -36,7 +29,7 @@ namespace GarmeLio.Tests
         [Fact]
         public void Search_with_several_or_no_match()
         {
-            using var device = OnArticlePage();
+            using var device = Device.OnArticlePage();
             device.Enter("(Rechercher un article)", "zzz");
             Assert.Contains("Article inconnu : zzz", device.Screen);
 
@@ -55,7 +48,7 @@ namespace GarmeLio.Tests
         [Fact]
         public void Browse_articles_by_pages_filter_and_pick()
         {
-            using var device = OnArticlePage();
+            using var device = Device.OnArticlePage();
             device.Tap("button ...");
             Assert.Contains("100. RON-", device.Screen);
             Assert.DoesNotContain("101. ", device.Screen);
@@ -72,7 +65,7 @@ namespace GarmeLio.Tests
         [Fact]
         public void Quantity_then_next()
         {
-            using var device = OnArticlePage();
+            using var device = Device.OnArticlePage();
             device.Enter("(Rechercher un article)", "VIS-M6");
             Assert.Contains("button Suivant (disabled)", device.Screen);
             device.Tap("button -");
@@ -90,7 +83,7 @@ namespace GarmeLio.Tests
         [Fact]
         public void Print_label_then_refresh()
         {
-            using var device = OnArticlePage();
+            using var device = Device.OnArticlePage();
             device.Enter("(Rechercher un article)", "VIS-M8");
             device.Tap("menu Imprimer une étiquette");
             Assert.Contains("L'étiquette a été imprimée.", device.Screen);

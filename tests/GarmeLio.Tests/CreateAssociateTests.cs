@@ -11,17 +11,10 @@ namespace GarmeLio.Tests
     /// <summary>Jobs 18-20: create an article, associate a barcode, browse article variants.</summary>
     public class CreateAssociateTests
     {
-        static Device OnArticlePage()
-        {
-            var device = new Device();
-            device.Tap("button Démarrer");
-            return device;
-        }
-
         [Fact]
         public void Create_article_checks_fields_then_saves()
         {
-            using var device = OnArticlePage();
+            using var device = Device.OnArticlePage();
             device.Tap("menu Créer un article");
             device.Tap("button Enregistrer");
             Assert.Contains("Renseignez au moins la réf. fournisseur", device.Screen);
@@ -47,7 +40,7 @@ namespace GarmeLio.Tests
         [Fact]
         public void Create_for_an_unknown_barcode()
         {
-            using var device = OnArticlePage();
+            using var device = Device.OnArticlePage();
             device.Do("scan 3760123450997");
             device.Do("answer Créer un article");
             Assert.Contains("=== Créer un article pour le code barres 3760123450997 ===", device.Screen);
@@ -63,7 +56,7 @@ namespace GarmeLio.Tests
         [Fact]
         public void Associate_a_barcode_with_an_article_or_a_lot()
         {
-            using var device = OnArticlePage();
+            using var device = Device.OnArticlePage();
             device.Do("scan 3760123450997");
             device.Do("answer Associer à un article existant");
             Assert.Contains("=== Associer le code barres 3760123450997 ===", device.Screen);
@@ -91,7 +84,7 @@ namespace GarmeLio.Tests
         [Fact]
         public void Browse_article_variants_filters_and_goes_back_with_the_pick()
         {
-            using var device = OnArticlePage();
+            using var device = Device.OnArticlePage();
             var articles = new List<ArtVentilListItem>
             {
                 new ArtVentilListItem { Id = GalreVikStore.IdOf("article", "TSHIRT"), RefArticle = "TSHIRT", CodeVentil1 = "M", CodeVentil2 = "BLEU", CodeVentil3 = "", Libelle = "T-shirt de travail" },

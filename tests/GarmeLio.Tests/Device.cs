@@ -50,6 +50,14 @@ namespace GarmeLio.Tests
             Screen = _platform.Screen();
         }
 
+        /// <summary>Signed in, Home's Start tapped: the empty article page.</summary>
+        public static Device OnArticlePage()
+        {
+            var device = new Device();
+            device.Tap("button Démarrer");
+            return device;
+        }
+
         public string Url { get; }
 
         public GalreVikStore Store => _server.Services.GetRequiredService<GalreVikStore>();

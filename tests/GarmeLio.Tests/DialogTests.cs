@@ -7,8 +7,7 @@ namespace GarmeLio.Tests
     {
         static Device Search(string text)
         {
-            var device = new Device();
-            device.Tap("button Démarrer");
+            var device = Device.OnArticlePage();
             device.Enter("(Rechercher un article)", text);
             return device;
         }

@@ -9,8 +9,7 @@ namespace GarmeLio.Tests
     {
         static Device Moving(string reference, int qu)
         {
-            var device = new Device();
-            device.Tap("button Démarrer");
+            var device = Device.OnArticlePage();
             device.Enter("(Rechercher un article)", reference);
             device.Do($"type {device.N("] Quantité") + 1} {qu}");
             device.Tap("button Suivant");
@@ -89,8 +88,7 @@ namespace GarmeLio.Tests
         [Fact]
         public void Change_a_casiers_stock_and_default()
         {
-            using var device = new Device();
-            device.Tap("button Démarrer");
+            using var device = Device.OnArticlePage();
             device.Enter("(Rechercher un article)", "VIS-M6");
             device.Item("01 | B1");
             Assert.Contains("=== Ajustement ===", device.Screen);
