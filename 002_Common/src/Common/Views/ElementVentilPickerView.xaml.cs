@@ -5,7 +5,6 @@ using Prism.Commands;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Input;
 using Xamarin.Forms;
 
@@ -20,9 +19,6 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Views
         {
             public bool Value { get; set; }
         }
-
-        private static readonly string[] Members = typeof(ElementVentilPickerView)
-            .GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly).Select(p => p.Name).ToArray();
 
         private ElementVentilPickerViewModel _viewModel;
         private NatureVentil[] _natures = new NatureVentil[3];
@@ -112,8 +108,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Views
         {
             _natures = new[] { _viewModel?.Nature1, _viewModel?.Nature2, _viewModel?.Nature3 };
             _lists = _natures.Select(n => (IList<string>)n?.Elements?.Select(e => e.Code).ToList()).ToArray();
-            foreach (var member in Members)
-                OnPropertyChanged(member);
+            OnPropertyChanged(string.Empty); // tous les membres liés
         }
 
         #endregion
