@@ -33,7 +33,6 @@ namespace Prism.Behaviors
     {
         public static readonly BindableProperty EventNameProperty = BindableProperty.Create(nameof(EventName), typeof(string), typeof(EventToCommandBehavior));
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(EventToCommandBehavior));
-        public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(EventToCommandBehavior));
         public static readonly BindableProperty EventArgsParameterPathProperty = BindableProperty.Create(nameof(EventArgsParameterPath), typeof(string), typeof(EventToCommandBehavior));
 
         EventInfo _event;
@@ -41,7 +40,6 @@ namespace Prism.Behaviors
 
         public string EventName { get => (string)GetValue(EventNameProperty); set => SetValue(EventNameProperty, value); }
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
-        public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
         public string EventArgsParameterPath { get => (string)GetValue(EventArgsParameterPathProperty); set => SetValue(EventArgsParameterPathProperty, value); }
 
         protected override void OnAttachedTo(BindableObject bindable)
@@ -62,8 +60,8 @@ namespace Prism.Behaviors
 
         void OnEventRaised(object sender, EventArgs eventArgs)
         {
-            var parameter = CommandParameter;
-            if (parameter == null && !string.IsNullOrEmpty(EventArgsParameterPath))
+            object parameter = null;
+            if (!string.IsNullOrEmpty(EventArgsParameterPath))
             {
                 parameter = eventArgs;
                 foreach (var name in EventArgsParameterPath.Split('.'))

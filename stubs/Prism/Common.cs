@@ -7,7 +7,16 @@ using System.Linq;
 
 namespace Prism.Common
 {
-    public abstract class ParametersBase : IEnumerable<KeyValuePair<string, object>>
+    public interface IParameters : IEnumerable<KeyValuePair<string, object>>
+    {
+        int Count { get; }
+        void Add(string key, object value);
+        bool ContainsKey(string key);
+        T GetValue<T>(string key);
+        bool TryGetValue<T>(string key, out T value);
+    }
+
+    public abstract class ParametersBase : IParameters
     {
         readonly List<KeyValuePair<string, object>> _entries = new List<KeyValuePair<string, object>>();
 

@@ -12,16 +12,9 @@ using Xamarin.Forms;
 
 namespace Prism.Navigation
 {
-    public enum NavigationMode { Back, New, Forward, Refresh }
+    public enum NavigationMode { Back, New }
 
-    public interface INavigationParameters : IEnumerable<KeyValuePair<string, object>>
-    {
-        int Count { get; }
-        void Add(string key, object value);
-        bool ContainsKey(string key);
-        T GetValue<T>(string key);
-        bool TryGetValue<T>(string key, out T value);
-    }
+    public interface INavigationParameters : IParameters { }
 
     public class NavigationParameters : ParametersBase, INavigationParameters
     {
@@ -72,7 +65,6 @@ namespace Prism.Navigation
     public class PageNavigationService : INavigationService
     {
         internal static readonly Dictionary<string, Type> Pages = new Dictionary<string, Type>();
-        bool _navigating;
 
         static Application App => Application.Current;
 
@@ -91,7 +83,6 @@ namespace Prism.Navigation
         {
             try
             {
-                _navigating = true;
                 var segments = name.Split('/');
                 if (name.StartsWith("/")) await NavigateAbsolute(segments.Skip(1).ToList(), parameters);
                 else
@@ -105,17 +96,12 @@ namespace Prism.Navigation
             {
                 return new NavigationResult { Exception = ex };
             }
-            finally
-            {
-                _navigating = false;
-            }
         }
 
         public async Task<INavigationResult> GoBackAsync(INavigationParameters parameters = null)
         {
             try
             {
-                _navigating = true;
                 var from = CurrentPage;
                 var modals = App.MainPage.Navigation.ModalStack;
                 if (modals.Count > 0) await App.MainPage.Navigation.PopModalAsync();
@@ -127,10 +113,6 @@ namespace Prism.Navigation
             catch (Exception ex)
             {
                 return new NavigationResult { Exception = ex };
-            }
-            finally
-            {
-                _navigating = false;
             }
         }
 
@@ -187,7 +169,7 @@ namespace Prism.Navigation
         NavigationPage CreateNavigationPage(Page root)
         {
             var nav = new NavigationPage(root);
-            nav.Popped += (s, e) => { if (!_navigating) WentBack(e.Page, null); };
+            nav.Popped += (s, e) => WentBack(e.Page, null); // the back key
             return nav;
         }
 
@@ -200,12 +182,6 @@ namespace Prism.Navigation
             OnNavigatedFrom(from, back);
             OnNavigatedTo(CurrentPage, back);
             Destroy(from);
-        }
-
-        /// <summary>Called for a modal page popped by the back key.</summary>
-        internal void OnModalPopped(Page page)
-        {
-            if (!_navigating) WentBack(page, null);
         }
 
         static IEnumerable<Page> AllPages()

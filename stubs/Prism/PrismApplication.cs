@@ -32,7 +32,7 @@ namespace Prism.DryIoc
             container.RegisterInstance<INavigationService>(navigation);
             container.RegisterSingleton<IPageDialogService, PageDialogService>();
             container.RegisterSingleton<IDialogService, DialogService>();
-            ModalPopped += (s, e) => navigation.OnModalPopped(e.Modal);
+            ModalPopped += (s, e) => navigation.WentBack(e.Modal, null); // the back key
 
             platformInitializer?.RegisterTypes(container);
             RegisterTypes(container);

@@ -34,14 +34,7 @@ namespace Prism.Services
 
 namespace Prism.Services.Dialogs
 {
-    public interface IDialogParameters : IEnumerable<KeyValuePair<string, object>>
-    {
-        int Count { get; }
-        void Add(string key, object value);
-        bool ContainsKey(string key);
-        T GetValue<T>(string key);
-        bool TryGetValue<T>(string key, out T value);
-    }
+    public interface IDialogParameters : IParameters { }
 
     public class DialogParameters : ParametersBase, IDialogParameters
     {
@@ -101,8 +94,7 @@ namespace Prism.Services.Dialogs
                 if (!Dialogs.TryGetValue(name, out var viewType))
                     throw new KeyNotFoundException($"No dialog is registered with the name '{name}'.");
                 var view = (View)ContainerLocator.Container.Resolve(viewType);
-                if (view.BindingContext == null)
-                    view.BindingContext = ContainerLocator.Container.Resolve(ViewModelLocationProvider.GetViewModelType(viewType));
+                view.BindingContext = ContainerLocator.Container.Resolve(ViewModelLocationProvider.GetViewModelType(viewType));
                 var aware = (IDialogAware)view.BindingContext;
 
                 var closed = new TaskCompletionSource<IDialogParameters>();
