@@ -161,8 +161,8 @@ public static class GalreVikServer
         {
             var a = s.Article(id);
             return s.Lines(a, Q(r, "codeventil1"), Q(r, "codeventil2"), Q(r, "codeventil3"), Ignore, Ignore, Q(r, "codeStock"), Q(r, "codeCasier"))
-                .Where(l => l.NumSerie != "" || l.NumLot != "")
-                .GroupBy(l => (l.NumSerie, l.NumLot))
+                .Where(l => l.Key.NumSerie != "" || l.Key.NumLot != "")
+                .GroupBy(l => (l.Key.NumSerie, l.Key.NumLot))
                 .Select(g => new SerialLotQu(g.Key.NumSerie, g.Key.NumLot, a.GererDLC,
                     g.Sum(l => l.QuStock), g.Sum(l => l.QuPrep), g.Sum(l => l.QuPret), g.Sum(l => l.QuCas)))
                 .Where(x => (x.QuStock != 0 || x.QuCas != 0) && (x.QuCas >= 0 || withNegatives == true))

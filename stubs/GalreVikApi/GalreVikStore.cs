@@ -106,18 +106,13 @@ public sealed class ArtLot
 public sealed class StockLine
 {
     public Guid IdArticle { get; init; }
-    public string CodeVentil1 { get; init; } = "";
-    public string CodeVentil2 { get; init; } = "";
-    public string CodeVentil3 { get; init; } = "";
-    public string NumSerie { get; init; } = "";
-    public string NumLot { get; init; } = "";
+    public LotKey Key { get; init; } = LotKey.Of("", "", "", "", "");
     public string CodeStock { get; init; } = "";
     public string CodeCasier { get; init; } = "";
     public decimal QuStock { get; set; }
     public decimal QuPrep { get; set; }
     public decimal QuPret { get; set; }
     public decimal QuCas => QuStock - QuPrep - QuPret;
-    public LotKey Key => new(CodeVentil1, CodeVentil2, CodeVentil3, NumSerie, NumLot);
 }
 
 public sealed record PrintJob(int Id, string ResourceType, string Keys, string UserName, DateTime Time);
@@ -202,8 +197,8 @@ public sealed class GalreVikStore
         foreach (var l in seed.StockLines)
         {
             var (cs, cc) = SplitCasier(l.Casier);
-            StockLines.Add(new StockLine { IdArticle = IdOf("article", l.Ref), CodeVentil1 = Up(l.V1), CodeVentil2 = Up(l.V2), CodeVentil3 = Up(l.V3),
-                NumSerie = T(l.NumSerie), NumLot = T(l.NumLot), CodeStock = cs, CodeCasier = cc, QuStock = l.QuStock, QuPrep = l.QuPrep, QuPret = l.QuPret });
+            StockLines.Add(new StockLine { IdArticle = IdOf("article", l.Ref), Key = LotKey.Of(l.V1, l.V2, l.V3, l.NumSerie, l.NumLot),
+                CodeStock = cs, CodeCasier = cc, QuStock = l.QuStock, QuPrep = l.QuPrep, QuPret = l.QuPret });
         }
     }
 
@@ -242,7 +237,7 @@ public sealed class GalreVikStore
         return Articles
             .Where(a => (withDisabled || !a.Disabled) && (!onlyStockAware || a.GereStock))
             .Where(a => search == "" || a.Cles.Any(c => Eq(c.Cle, search)) || (!isBarcode &&
-                (a.RefArticle.StartsWith(search, StringComparison.OrdinalIgnoreCase) || words.All(w => Fold(a.Libelle).Contains(w)))))
+                (a.RefArticle.StartsWith(search, StringComparison.OrdinalIgnoreCase) || words.All(Fold(a.Libelle).Contains))))
             .OrderBy(a => a.RefArticle, StringComparer.OrdinalIgnoreCase);
     }
 
@@ -254,8 +249,8 @@ public sealed class GalreVikStore
 
     /// <summary>Stock lines of an article matching the criteria ("" must equal empty, "-i" ignores the criterion).</summary>
     public IEnumerable<StockLine> Lines(Article a, string v1, string v2, string v3, string numSerie, string numLot, string codeStock, string codeCasier) =>
-        StockLines.Where(l => l.IdArticle == a.Id && Match(v1, l.CodeVentil1) && Match(v2, l.CodeVentil2) && Match(v3, l.CodeVentil3)
-            && Match(numSerie, l.NumSerie) && Match(numLot, l.NumLot) && Match(codeStock, l.CodeStock) && Match(codeCasier, l.CodeCasier));
+        StockLines.Where(l => l.IdArticle == a.Id && Match(v1, l.Key.CodeVentil1) && Match(v2, l.Key.CodeVentil2) && Match(v3, l.Key.CodeVentil3)
+            && Match(numSerie, l.Key.NumSerie) && Match(numLot, l.Key.NumLot) && Match(codeStock, l.CodeStock) && Match(codeCasier, l.CodeCasier));
 
     public (decimal QuStock, decimal QuCas) Totals(Article a)
     {
@@ -301,8 +296,7 @@ public sealed class GalreVikStore
     {
         var line = StockLines.FirstOrDefault(l => l.IdArticle == a.Id && l.Key.Same(k) && Eq(l.CodeStock, c.CodeStock) && Eq(l.CodeCasier, c.CodeCasier));
         if (line == null)
-            StockLines.Add(line = new StockLine { IdArticle = a.Id, CodeVentil1 = k.CodeVentil1, CodeVentil2 = k.CodeVentil2, CodeVentil3 = k.CodeVentil3,
-                NumSerie = k.NumSerie, NumLot = k.NumLot, CodeStock = c.CodeStock, CodeCasier = c.CodeCasier });
+            StockLines.Add(line = new StockLine { IdArticle = a.Id, Key = k, CodeStock = c.CodeStock, CodeCasier = c.CodeCasier });
         return line;
     }
 
