@@ -161,10 +161,7 @@ namespace Xamarin.Forms
             result = value;
             try
             {
-                if (_binding.Converter != null)
-                    result = _binding.Converter.Convert(result, _property.ReturnType, _binding.ConverterParameter, CultureInfo.CurrentUICulture);
-                if (_binding.StringFormat != null)
-                    result = string.Format(CultureInfo.CurrentCulture, _binding.StringFormat, result);
+                result = ConvertAndFormat(_binding, value, _property.ReturnType);
                 return true;
             }
             catch (Exception ex)
@@ -226,8 +223,14 @@ namespace Xamarin.Forms
             var value = binding.Source ?? source;
             foreach (var step in ParsePath(binding.Path))
                 if (value == null || !TryGetStep(value, step, out value, out _)) return null;
+            return ConvertAndFormat(binding, value, typeof(string));
+        }
+
+        // the binding's Converter, then its StringFormat
+        static object ConvertAndFormat(Binding binding, object value, Type targetType)
+        {
             if (binding.Converter != null)
-                value = binding.Converter.Convert(value, typeof(string), binding.ConverterParameter, CultureInfo.CurrentUICulture);
+                value = binding.Converter.Convert(value, targetType, binding.ConverterParameter, CultureInfo.CurrentUICulture);
             return binding.StringFormat != null ? string.Format(CultureInfo.CurrentCulture, binding.StringFormat, value) : value;
         }
 

@@ -40,11 +40,7 @@ namespace Xamarin.Forms.Platform.Text
             }
         }
 
-        public override void Send(SendOrPostCallback d, object state)
-        {
-            if (CheckAccess()) d(state);
-            else Invoke(() => d(state));
-        }
+        public override void Send(SendOrPostCallback d, object state) => Invoke(() => d(state));
 
         public override void OperationStarted() => Count(ref _outstanding, 1);
         public override void OperationCompleted() => Count(ref _outstanding, -1);

@@ -22,12 +22,10 @@ namespace Xamarin.Forms.Platform.Text
             _output = output;
             Dispatcher = new Dispatcher();
             Dispatcher.UnhandledException += ex => { lock (_errors) _errors.Add($"! {ex.GetType().Name}: {ex.Message}"); };
-            Current = this;
             AlertRequest.Reset();
             VisualElement.FocusedElement = null;
         }
 
-        public static TextPlatform Current { get; private set; }
         public Dispatcher Dispatcher { get; }
         public Application Application { get; private set; }
         public TimeSpan IdleTimeout { get; set; } = TimeSpan.FromSeconds(30);
@@ -54,10 +52,7 @@ namespace Xamarin.Forms.Platform.Text
 
         public string Execute(string commandLine)
         {
-            var line = commandLine.Trim();
-            var space = line.IndexOf(' ');
-            var verb = space < 0 ? line : line.Substring(0, space);
-            var args = space < 0 ? "" : line.Substring(space + 1);
+            var (verb, args) = Split(commandLine.Trim());
             string message = null;
             try
             {
@@ -192,7 +187,7 @@ namespace Xamarin.Forms.Platform.Text
             throw new CommandError($"{n} cannot be tapped");
         }
 
-        static IEnumerable<TapGestureRecognizer> Taps(View view) => view?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() ?? new List<TapGestureRecognizer>();
+        static List<TapGestureRecognizer> Taps(View view) => view?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() ?? new List<TapGestureRecognizer>();
 
         // ListView: selection + ItemTapped; CollectionView: the item's tap gesture, else selection
         static void Item(ItemsView list, int index)
@@ -203,7 +198,7 @@ namespace Xamarin.Forms.Platform.Text
                 return;
             }
             var (item, _, view) = list.Realize()[index];
-            var taps = Taps(view).ToList();
+            var taps = Taps(view);
             if (taps.Count > 0) foreach (var tap in taps) tap.SendTapped(view);
             else if (list is CollectionView collection && collection.SelectionMode != SelectionMode.None) collection.SelectedItem = item;
             else throw new CommandError("this list does not take taps");

@@ -98,9 +98,7 @@ namespace Xamarin.Forms.Xaml
             else if (content.Count > 0 || text.Length > 0)
             {
                 if (contentName == null) throw Error(node, $"{type.Name} has no content property");
-                var member = ResolveMember(type, instance, contentName, node.Name.Namespace, node);
-                if (content.Count == 0) Assign(instance, member, ConvertString(text, member.ConvertType, node, member), node);
-                else AssignChildren(instance, member, content.Select(c => (c, Build(c, scope, names))).ToList(), node);
+                AssignContent(instance, ResolveMember(type, instance, contentName, node.Name.Namespace, node), content, text, node, scope, names);
             }
 
             if (instance is VisualElement visual && visual.Style == null) ApplyImplicitStyle(visual, scope);
@@ -190,11 +188,14 @@ namespace Xamarin.Forms.Xaml
         void SetPropertyElement(object instance, XElement node, Scope scope, NameScope names)
         {
             var member = ResolveMember(instance.GetType(), instance, node.Name.LocalName, node.Name.Namespace, node);
-            var elements = node.Elements().ToList();
-            if (elements.Count == 0)
-                Assign(instance, member, ConvertString(node.Value.Trim(), member.ConvertType, node, member), node);
-            else
-                AssignChildren(instance, member, elements.Select(e => (e, Build(e, scope, names))).ToList(), node);
+            AssignContent(instance, member, node.Elements().ToList(), node.Value.Trim(), node, scope, names);
+        }
+
+        // an element's content: its text converted to the member's type, or its child elements
+        void AssignContent(object instance, Member member, List<XElement> elements, string text, XElement node, Scope scope, NameScope names)
+        {
+            if (elements.Count == 0) Assign(instance, member, ConvertString(text, member.ConvertType, node, member), node);
+            else AssignChildren(instance, member, elements.Select(e => (e, Build(e, scope, names))).ToList(), node);
         }
 
         // one child that fits is assigned; otherwise the children are added to the collection the member holds
@@ -246,12 +247,12 @@ namespace Xamarin.Forms.Xaml
                 name = local.Substring(dot + 1);
                 if (!owner.IsAssignableFrom(type))
                 {
-                    var attached = owner.GetField(name + "Property", StaticFlags)?.GetValue(null) as BindableProperty
+                    var attached = BindablePropertyOf(owner, name)
                         ?? throw Error(node, $"No attached property {name} found on {owner.Name}");
                     return new Member { Name = local, Property = attached, Type = attached.ReturnType, ConvertType = attached.ReturnType };
                 }
             }
-            var property = type.GetField(name + "Property", StaticFlags)?.GetValue(null) as BindableProperty;
+            var property = BindablePropertyOf(type, name);
             var clr = BindingExpression.FindProperty(type, name);
             if (property == null && clr == null)
                 throw Error(node, $"No property, bindable property, or event found for '{name}' on {type.Name}");
@@ -265,6 +266,8 @@ namespace Xamarin.Forms.Xaml
             }
             return member;
         }
+
+        static BindableProperty BindablePropertyOf(Type type, string name) => type.GetField(name + "Property", StaticFlags)?.GetValue(null) as BindableProperty;
 
         // an attribute's text: {markup}, or a string converted to the member's type
         object Evaluate(string raw, object instance, Member member, XAttribute attr, Scope scope, NameScope names)
@@ -290,7 +293,7 @@ namespace Xamarin.Forms.Xaml
                 target = (s.Obj as TriggerBase)?.TargetType ?? (s.Obj as Style)?.TargetType;
             if (target == null) throw Error(node, $"No TargetType to find the property {name}");
             var local = name.Substring(name.LastIndexOf('.') + 1);
-            return target.GetField(local + "Property", StaticFlags)?.GetValue(null) as BindableProperty
+            return BindablePropertyOf(target, local)
                 ?? throw Error(node, $"No bindable property {local} on {target.Name}");
         }
 
