@@ -35,6 +35,12 @@ namespace GarmeLio.Tests
             Assert.Contains("=== ART0001 ===", device.Screen);
             Assert.Contains("Gants de manutention • L • BLEU", device.Screen);
             Assert.Contains("ART0001 • GM-42", device.Screen);
+
+            // the group's details can't be read: the page says so
+            device.Tap("menu Créer un article");
+            device.Store.Groupes.Clear();
+            device.Pick("Pointure");
+            Assert.Matches(@"\[\d+\] Introuvable : Groupe de ventilation introuvable", device.Screen);
         }
 
         [Fact]
@@ -79,6 +85,14 @@ namespace GarmeLio.Tests
             device.Tap("button Associer");
             Assert.Contains("=== TSHIRT ===", device.Screen);
             Assert.Contains("3760123450980", device.Store.Lots.Single(l => l.Key.CodeVentil1 == "S" && l.Key.CodeVentil2 == "ROUGE").CodeBars);
+
+            // a ventilation not entered yet: nothing to associate
+            foreach (var nature in device.Store.Natures) nature.Elements.Clear();
+            device.Do("scan 3760123450973");
+            device.Do("answer Associer à un article existant");
+            device.Enter("(Rechercher un article)", "TSHIRT");
+            Assert.Contains("La ventilation n'est pas renseignée.", device.Screen);
+            Assert.Contains("button Associer (disabled)", device.Screen);
         }
 
         [Fact]

@@ -7,6 +7,7 @@ using SOLRELIO.GalreVik.Mobile.Common.AppHelpers;
 using SOLRELIO.GalreVik.Mobile.Common.Formatters;
 using SOLRELIO.GalreVik.Mobile.Common.Models;
 using SOLRELIO.GalreVik.Mobile.Common.ViewModels;
+using SOLRELIO.GalreVik.Mobile.Common.Web;
 using SOLRELIO.Sys.Special;
 using SOLRELIO.Sys.Validation;
 using Xunit;
@@ -45,6 +46,14 @@ namespace GarmeLio.Tests
         public void Number_binder_gives_the_quantity_typed(string typed, string culture, string expected)
         {
             Assert.Equal(expected, new NumberBinder().ConvertBack(typed, typeof(decimal?), null, new CultureInfo(culture)));
+        }
+
+        [Fact]
+        public void Quantity_formatter_gives_nothing_for_no_value()
+        {
+            var context = new MyAppContext();
+            context.SetUser(new SessionInfo(), new DossierInfo { DecimalesQu = 2 });
+            Assert.Null(new QuFormatter(context).Convert(null, typeof(string), null, CultureInfo.InvariantCulture));
         }
 
         [Fact]

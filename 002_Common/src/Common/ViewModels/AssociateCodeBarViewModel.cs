@@ -454,7 +454,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
 
         #region AssociateCodeBarCommand
         public ICommand AssociateCodeBarCommand => _createInventCommand ?? (_createInventCommand = new DelegateCommand(ExecuteAssociateCodeBarCommand, CanExecuteAssociateCodeBarCommand)
-            .ObservesCanExecute(() => HasArticle).ObservesProperty(() => HasValidArticle));
+            .ObservesProperty(() => HasArticle).ObservesProperty(() => HasValidArticle));
 
         private bool CanExecuteAssociateCodeBarCommand()
         {

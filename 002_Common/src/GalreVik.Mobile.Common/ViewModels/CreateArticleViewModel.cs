@@ -80,7 +80,14 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
             get => _selectedGroupeVentil;
             set => SetProperty(ref _selectedGroupeVentil, value, async () =>
             {
-                await GroupeVentilChangedAsync(value);
+                try
+                {
+                    await GroupeVentilChangedAsync(value);
+                }
+                catch (Exception ex)
+                {
+                    Message = UserNotification.GetExceptionMessage(ex);
+                }
             });
         }
 
@@ -300,6 +307,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
         private async Task GroupeVentilChangedAsync(GroupeVentilListItem groupeVentil)
         {
             var groupeVentilDto = await _proxy.GetGroupeVentilAsync(groupeVentil?.Id, true);
+            if (groupeVentil != SelectedGroupeVentil) return;   // Réponse d'un choix précédent
 
             HasGroupe = groupeVentilDto != null;
             HasNature1 = groupeVentilDto?.HasVentil1 == true;

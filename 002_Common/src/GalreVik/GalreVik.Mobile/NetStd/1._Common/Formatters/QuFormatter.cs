@@ -20,7 +20,7 @@ public class QuFormatter : IValueConverter
             else if (value is double d) return d.ToString(format);
             else if (value is decimal t) return t.ToString(format);
         }
-        return value.ToString();
+        return value?.ToString();
     }
     public object ConvertBack(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture) => throw new System.NotImplementedException();
 }
