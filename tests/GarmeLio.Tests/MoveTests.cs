@@ -104,6 +104,14 @@ namespace GarmeLio.Tests
             Assert.Contains("01 | B1 | check.png | 42", device.Screen);
             Assert.Equal(42, QuCas(device, "VIS-M6", "01", "B1"));
             Assert.Equal("B1", device.Store.ArticleByRef("VIS-M6").CodeCasierDef);
+
+            // a fractional quantity is shown and kept as it is
+            device.Store.SetQuantity(device.Store.ArticleByRef("VIS-M6"), LotKey.Of("", "", "", "", ""), "01", "B1", 2.5m);
+            device.Do("refresh");
+            device.Item("01 | B1");
+            Assert.Contains("entry \"2.5\"", device.Screen);
+            device.Tap("button OK");
+            Assert.Equal(2.5m, QuCas(device, "VIS-M6", "01", "B1"));
         }
 
         [Fact]

@@ -187,7 +187,7 @@ namespace GarmeLio.ViewModels
             CodeCasier = stockCasierQu.CodeCasier;
             IsDefault = stockCasierQu.IsDefault;
             _wasDefault = stockCasierQu.IsDefault;
-            Qu = (decimal)(int)stockCasierQu.QuCas;
+            Qu = stockCasierQu.QuCas;
 
             CalculateProps();
         }
