@@ -6,8 +6,8 @@ using SOLRELIO.GalreVik.Mobile.Common.Extensions;
 using SOLRELIO.GalreVik.Mobile.Common.Models;
 using SOLRELIO.GalreVik.Mobile.Common.Properties;
 using SOLRELIO.GalreVik.Mobile.Common.Scanning;
-using SOLRELIO.GalreVik.Mobile.Common.Vmmv.Navigation;
-using SOLRELIO.GalreVik.Mobile.Common.Vmmv.ViewModels;
+using SOLRELIO.GalreVik.Mobile.Common.Mvvm.Navigation;
+using SOLRELIO.GalreVik.Mobile.Common.Mvvm.ViewModels;
 using SOLRELIO.GalreVik.Mobile.Common.Xamlib;
 using Prism.Commands;
 using Prism.Navigation;
@@ -487,7 +487,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
         #endregion
 
 
-        #region Surcharges Vmmv
+        #region Surcharges Mvvm
 
         public override void OnNavigatedFrom(INavigationParameters parameters)
         {

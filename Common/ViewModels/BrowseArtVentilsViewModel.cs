@@ -1,6 +1,6 @@
 using SOLRELIO.GalreVik.Mobile.Common.Models;
 using SOLRELIO.GalreVik.Mobile.Common.Properties;
-using SOLRELIO.GalreVik.Mobile.Common.Vmmv.ViewModels;
+using SOLRELIO.GalreVik.Mobile.Common.Mvvm.ViewModels;
 using SOLRELIO.GalreVik.Mobile.Common.Xamlib;
 using Prism.Commands;
 using Prism.Navigation;

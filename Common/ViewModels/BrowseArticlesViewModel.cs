@@ -1,7 +1,7 @@
 using SOLRELIO.GalreVik.Mobile.Common.Controllers;
 using SOLRELIO.GalreVik.Mobile.Common.Models;
 using SOLRELIO.GalreVik.Mobile.Common.Properties;
-using SOLRELIO.GalreVik.Mobile.Common.Vmmv.ViewModels;
+using SOLRELIO.GalreVik.Mobile.Common.Mvvm.ViewModels;
 using SOLRELIO.GalreVik.Mobile.Common.Xamlib;
 using SOLRELIO.Sys.Collections.ObjectModel;
 using Prism.Commands;

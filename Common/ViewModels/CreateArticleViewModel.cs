@@ -13,7 +13,7 @@ using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
 using SOLRELIO.GalreVik.Mobile.Common.Xamlib;
-using SOLRELIO.GalreVik.Mobile.Common.Vmmv.ViewModels;
+using SOLRELIO.GalreVik.Mobile.Common.Mvvm.ViewModels;
 
 namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
 {

@@ -1,5 +1,5 @@
 using SOLRELIO.GalreVik.Mobile.Common.Properties;
-using SOLRELIO.GalreVik.Mobile.Common.Vmmv.ViewModels;
+using SOLRELIO.GalreVik.Mobile.Common.Mvvm.ViewModels;
 using SOLRELIO.GalreVik.Mobile.Common.Xamlib;
 using Prism.Commands;
 using Prism.Navigation;
@@ -91,7 +91,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
         #endregion
 
 
-        #region Surcharges Vmmv
+        #region Surcharges Mvvm
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {

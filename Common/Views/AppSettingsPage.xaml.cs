@@ -1,4 +1,4 @@
-using SOLRELIO.GalreVik.Mobile.Common.Vmmv.ViewModels;
+using SOLRELIO.GalreVik.Mobile.Common.Mvvm.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

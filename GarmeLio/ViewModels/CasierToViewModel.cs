@@ -1,7 +1,7 @@
 using AutoMapper;
 using SOLRELIO.GalreVik.Mobile.Common;
 using SOLRELIO.GalreVik.Mobile.Common.Models;
-using SOLRELIO.GalreVik.Mobile.Common.Vmmv.Navigation;
+using SOLRELIO.GalreVik.Mobile.Common.Mvvm.Navigation;
 using GarmeLio.Models;
 using Prism.Navigation;
 using Prism.Services;

@@ -2,7 +2,7 @@ using AutoMapper;
 using SOLRELIO.GalreVik.Mobile.Common;
 using SOLRELIO.GalreVik.Mobile.Common.AppHelpers;
 using SOLRELIO.GalreVik.Mobile.Common.Models;
-using SOLRELIO.GalreVik.Mobile.Common.Vmmv.ViewModels;
+using SOLRELIO.GalreVik.Mobile.Common.Mvvm.ViewModels;
 using SOLRELIO.GalreVik.Mobile.Common.Xamlib;
 using GarmeLio.Models;
 using Prism.Commands;

@@ -1,6 +1,6 @@
 using SOLRELIO.GalreVik.Mobile.Common;
-using SOLRELIO.GalreVik.Mobile.Common.Vmmv.Navigation;
-using SOLRELIO.GalreVik.Mobile.Common.Vmmv.ViewModels;
+using SOLRELIO.GalreVik.Mobile.Common.Mvvm.Navigation;
+using SOLRELIO.GalreVik.Mobile.Common.Mvvm.ViewModels;
 using Prism.AppModel;
 using Prism.Navigation;
 using Prism.Services;

@@ -2,7 +2,7 @@ using AutoMapper;
 using SOLRELIO.GalreVik.Mobile.Common.AppHelpers;
 using SOLRELIO.GalreVik.Mobile.Common.Models;
 using SOLRELIO.GalreVik.Mobile.Common.Properties;
-using SOLRELIO.GalreVik.Mobile.Common.Vmmv.Navigation;
+using SOLRELIO.GalreVik.Mobile.Common.Mvvm.Navigation;
 using SOLRELIO.GalreVik.Mobile.Common.Xamlib;
 using SOLRELIO.Sys;
 using SOLRELIO.Sys.Validation;
@@ -13,7 +13,7 @@ using Prism.Services;
 using System;
 using Xamarin.Forms;
 
-namespace SOLRELIO.GalreVik.Mobile.Common.Vmmv.ViewModels
+namespace SOLRELIO.GalreVik.Mobile.Common.Mvvm.ViewModels
 {
     /// <summary>
     /// Abstract base class for view-models.

@@ -1,7 +1,7 @@
 using Prism.Navigation;
 using System.Threading.Tasks;
 
-namespace SOLRELIO.GalreVik.Mobile.Common.Vmmv.Navigation
+namespace SOLRELIO.GalreVik.Mobile.Common.Mvvm.Navigation
 {
     /// <summary>
     /// Extension class to `INavigationService` interface.

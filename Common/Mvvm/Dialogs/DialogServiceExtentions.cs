@@ -1,7 +1,7 @@
 using Prism.Services.Dialogs;
 using System.Threading.Tasks;
 
-namespace SOLRELIO.GalreVik.Mobile.Common.Vmmv.Dialogs
+namespace SOLRELIO.GalreVik.Mobile.Common.Mvvm.Dialogs
 {
     /// <summary>
     /// Extension class to `IDialogService` interface.
