@@ -54,8 +54,8 @@ namespace SOLRELIO.GalreVik.Mobile.Common
         {
             if (string.IsNullOrEmpty(refArticle) || (!hasImage))
                 return defaultUrl;
-            var refArticle2 = QueryBuilder.UrlEncode(refArticle);
-            return new Uri(new Uri(EndPointUrl), $"{DossierName}/articles/ref={refArticle2}/image/max-width=512/max-height=512").AbsoluteUri;
+            var encodedRefArticle = QueryBuilder.UrlEncode(refArticle);
+            return new Uri(new Uri(EndPointUrl), $"{DossierName}/articles/ref={encodedRefArticle}/image/max-width=512/max-height=512").AbsoluteUri;
         }
 
         public string ImageUrl(ArticleInfo article, string defaultUrl)
@@ -114,17 +114,17 @@ namespace SOLRELIO.GalreVik.Mobile.Common
         {
             if (string.IsNullOrEmpty(refArticle))
                 return null;
-            var refArticle2 = QueryBuilder.UrlEncode(refArticle);
+            var encodedRefArticle = QueryBuilder.UrlEncode(refArticle);
             var webApiClient = new WebApiClient(EndPointUrl);
-            return await webApiClient.GetAsync<ArticleInfo>($"{DossierName}/articles/ref=" + refArticle2 + "/info");
+            return await webApiClient.GetAsync<ArticleInfo>($"{DossierName}/articles/ref=" + encodedRefArticle + "/info");
         }
 
         public Task<bool> ConfirmCbByRefAsync(string codeBar, string refArticle)
         {
-            var refArticle2 = QueryBuilder.UrlEncode(refArticle);
-            var codeBar2 = QueryBuilder.UrlEncode(codeBar);
+            var encodedRefArticle = QueryBuilder.UrlEncode(refArticle);
+            var encodedCodeBar = QueryBuilder.UrlEncode(codeBar);
             var webApiClient = new WebApiClient(EndPointUrl);
-            return webApiClient.GetAsync<bool>($"{DossierName}/articles/ref=" + refArticle2 + "/hascodebar/" + codeBar2, false);
+            return webApiClient.GetAsync<bool>($"{DossierName}/articles/ref=" + encodedRefArticle + "/hascodebar/" + encodedCodeBar, false);
         }
 
         public async Task<GroupeVentil> GetGroupeVentilByIdArticleAsync(Guid? idArticle)

@@ -48,7 +48,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Controllers
     /// </remarks>
     public class ArticleVentilController
     {
-        private readonly IPageDialogService _pageDiclogService;
+        private readonly IPageDialogService _pageDialogService;
         private readonly INavigationService _navigationService;
         private readonly IDialogService _dialogService;
         private readonly AppSettings _appSettings;
@@ -58,14 +58,14 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Controllers
         /// <summary>
         /// Constructeur
         /// </summary>
-        /// <param name="pageDiclogService"></param>
+        /// <param name="pageDialogService"></param>
         /// <param name="navigationService"></param>
         /// <param name="dialogService"></param>
         /// <param name="appSettings"></param>
         /// <param name="proxy"></param>
-        public ArticleVentilController(IPageDialogService pageDiclogService, INavigationService navigationService, IDialogService dialogService, AppSettings appSettings, IProxy proxy)
+        public ArticleVentilController(IPageDialogService pageDialogService, INavigationService navigationService, IDialogService dialogService, AppSettings appSettings, IProxy proxy)
         {
-            this._pageDiclogService = pageDiclogService;
+            this._pageDialogService = pageDialogService;
             this._navigationService = navigationService;
             this._dialogService = dialogService ?? throw new ArgumentNullException(nameof(dialogService));
             this._appSettings = appSettings;
@@ -140,7 +140,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Controllers
             if (isBarCode & associateUnknownBarCode)
             {
                 // Propose l'assistant 'associer code-barre à article' ou de créer un nouvel article
-                var action = await _pageDiclogService.DisplayActionSheetAsync(
+                var action = await _pageDialogService.DisplayActionSheetAsync(
                     string.Format(Resources.UnknownArticleCodeBar, search),
                     Resources.Cancel,
                     null,

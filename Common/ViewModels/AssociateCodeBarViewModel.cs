@@ -66,7 +66,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
         private ICommand _browseArticleCommand;
         private ICommand _changeVentilCommand;
         private ICommand _changeSerLotCommand;
-        private ICommand _createInventCommand;
+        private ICommand _associateCodeBarCommand;
 
         #endregion
 
@@ -453,7 +453,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
 
 
         #region AssociateCodeBarCommand
-        public ICommand AssociateCodeBarCommand => _createInventCommand ?? (_createInventCommand = new DelegateCommand(ExecuteAssociateCodeBarCommand, CanExecuteAssociateCodeBarCommand)
+        public ICommand AssociateCodeBarCommand => _associateCodeBarCommand ?? (_associateCodeBarCommand = new DelegateCommand(ExecuteAssociateCodeBarCommand, CanExecuteAssociateCodeBarCommand)
             .ObservesProperty(() => HasArticle).ObservesProperty(() => HasValidArticle));
 
         private bool CanExecuteAssociateCodeBarCommand()

@@ -40,18 +40,18 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
                 if (!string.IsNullOrEmpty(search))
                 {
                     string[] tokens = search.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                    var predicate = _sourceArticles.AsQueryable();
+                    var query = _sourceArticles.AsQueryable();
                     foreach (var token in tokens)
                     {
                         string formatedToken = token.Trim().ToLower().Replace(" ", string.Empty);
-                        predicate = predicate.Where(c =>
+                        query = query.Where(c =>
                             c.RefArticle.StartsWith(formatedToken, true, (CultureInfo)null) ||
                             c.CodeVentil1.ToLower().Replace(" ", string.Empty).StartsWith(formatedToken) ||
                             c.CodeVentil2.ToLower().Replace(" ", string.Empty).StartsWith(formatedToken) ||
                             c.CodeVentil3.ToLower().Replace(" ", string.Empty).StartsWith(formatedToken) ||
                             c.Libelle.ToLower().Replace(" ", string.Empty).Contains(formatedToken));
                     }
-                    Articles = predicate.ToList();
+                    Articles = query.ToList();
                 }
                 else
                 {

@@ -42,14 +42,14 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
                 if (!string.IsNullOrEmpty(search))
                 {
                     string[] tokens = search.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                    var predicate = _sourceCasiers.AsQueryable();
+                    var query = _sourceCasiers.AsQueryable();
                     foreach (var token in tokens)
                     {
-                        predicate = predicate.Where(c =>
+                        query = query.Where(c =>
                             c.CodeStock.StartsWith(token.Trim(), true, (CultureInfo)null) ||
                             c.CodeCasier.StartsWith(token.Trim(), true, (CultureInfo)null));
                     }
-                    Casiers = predicate.ToList();
+                    Casiers = query.ToList();
                 }
                 else
                 {

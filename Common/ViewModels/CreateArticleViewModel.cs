@@ -233,7 +233,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
                 {
                     CodeBar = parameters.GetValue<string>("CodeBar");
                     Title = string.IsNullOrEmpty(CodeBar) ? Resources.CreateArticle : string.Format(Resources.CreateArticleFor, CodeBar);
-                    await InitializaData();
+                    await InitializeData();
                 }
             }
             catch (Exception ex)
@@ -299,7 +299,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
             Message = null;
         }
         
-        private async Task InitializaData()
+        private async Task InitializeData()
         {
             GroupesVentils = await _proxy.GetGroupesVentilsAsync();
         }

@@ -9,9 +9,9 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Xamlib
         public static string GetExceptionMessage(Exception ex)
         {
             var isServerEx = (ex is ServerException);
-            var exf = isServerEx ? ex.InnerException : ex;
-            if (exf is UserMessageException)
-                return exf.Message;
+            var shownEx = isServerEx ? ex.InnerException : ex;
+            if (shownEx is UserMessageException)
+                return shownEx.Message;
             if (!isServerEx)
                 return Resources.ErrOnMobile;
             return Resources.ErrApiRequest;

@@ -430,12 +430,12 @@ namespace GarmeLio.ViewModels
 
 		#region Command PlusMinus
 
-		private ICommand _plusMiusCommand;
+		private ICommand _plusMinusCommand;
 		public ICommand PlusMinusCommand
 		{
 			get
 			{
-				return _plusMiusCommand ?? (_plusMiusCommand = new DelegateCommand<string>(ExecutePlusMinusCommand, CanExecutePlusMinusCommand).
+				return _plusMinusCommand ?? (_plusMinusCommand = new DelegateCommand<string>(ExecutePlusMinusCommand, CanExecutePlusMinusCommand).
 						ObservesProperty(() => HasArticle));
 			}
 		}
@@ -537,9 +537,9 @@ namespace GarmeLio.ViewModels
 
 				if (parameters.ContainsKey("ArticleLot"))
 				{
-					IArtIdRefVentilLot artId = parameters.GetValue<IArtIdRefVentilLot>("ArticleLot");
-					if (artId != null)
-						await LoadDataAsync(artId);
+					IArtIdRefVentilLot artLot = parameters.GetValue<IArtIdRefVentilLot>("ArticleLot");
+					if (artLot != null)
+						await LoadDataAsync(artLot);
 				}
 			}
 			catch (Exception ex)

@@ -302,14 +302,14 @@ namespace GarmeLio.ViewModels
                     SetCasier(null);
 
                     var casier = parameters.GetValue<IStockCasier>("CasierKey");
-                    var casier1 = Mapper.Map<IStockCasier>(casier);
-                    if (CasierEqualsOther(casier1))
+                    var casierCopy = Mapper.Map<IStockCasier>(casier);
+                    if (CasierEqualsOther(casierCopy))
                     {
                         Message = Properties.Resources.LockersFromAndToAreSame;
                     }
                     else
                     {
-                        SetCasier(casier1);
+                        SetCasier(casierCopy);
                     }
                 }
 

@@ -108,8 +108,8 @@ namespace GarmeLio.ViewModels
             Title = Properties.Resources.StockCorrection;
         }
 
-        private ICommand _plusMiusCommand;
-        public ICommand PlusMinusCommand => _plusMiusCommand ??=
+        private ICommand _plusMinusCommand;
+        public ICommand PlusMinusCommand => _plusMinusCommand ??=
             new DelegateCommand<string>(ExecutePlusMinusCommand);
 
         void ExecutePlusMinusCommand(string increment)

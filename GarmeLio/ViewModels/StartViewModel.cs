@@ -49,18 +49,18 @@ namespace GarmeLio.ViewModels
         /// <returns></returns>
         private async Task Startup()
         {
-            var intention = await _signInService.ValidateEndPointUrl();
-            switch (intention.Status)
+            var serverAccess = await _signInService.ValidateEndPointUrl();
+            switch (serverAccess.Status)
             {
                 case ServerAccessStatus.BadVersion:
-                    var parameters1 = new NavigationParameters($"Message={intention.Message}");
-                    await NavigationService.Navigate2AbsAsync(ViewNames.Error, parameters1);
+                    var errorParameters = new NavigationParameters($"Message={serverAccess.Message}");
+                    await NavigationService.Navigate2AbsAsync(ViewNames.Error, errorParameters);
                     break;
 
                 case ServerAccessStatus.Error:
                 default:
-                    var parameters2 = new NavigationParameters($"NextPage={ViewNames.Login}&Message={intention.Message}");
-                    await NavigationService.Navigate2AbsAsync(ViewNames.AppSettings, parameters2);
+                    var settingsParameters = new NavigationParameters($"NextPage={ViewNames.Login}&Message={serverAccess.Message}");
+                    await NavigationService.Navigate2AbsAsync(ViewNames.AppSettings, settingsParameters);
                     break;
 
                 case ServerAccessStatus.Valid:
@@ -74,8 +74,8 @@ namespace GarmeLio.ViewModels
                     }
 
                     // Start user's workflow
-                    var parameters3 = new NavigationParameters("Start=true");
-                    await NavigationService.Navigate2NewRootAsync(ViewNames.AppHome, parameters3);
+                    var homeParameters = new NavigationParameters("Start=true");
+                    await NavigationService.Navigate2NewRootAsync(ViewNames.AppHome, homeParameters);
                     break;
             }
         }

@@ -23,7 +23,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Xamlib.Behaviors
 
         public static readonly BindableProperty CommandParameterProperty =
             BindableProperty.Create("CommandParameter", typeof(object), typeof(TapCommandBehavior),
-            default(object), BindingMode.OneWay, propertyChanged: OnCommandPropertyChanged);
+            default(object), BindingMode.OneWay, propertyChanged: OnCommandParameterChanged);
 
         public static object GetCommandParameter(BindableObject view)
         {
@@ -39,23 +39,23 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Xamlib.Behaviors
         {
             if (oldValue != null && newValue == null)
             {
-                RemoveTabGestureRecognizer(bindable);
+                RemoveTapGestureRecognizer(bindable);
                 return;
             }
 
             var newCommand = (ICommand)newValue;
             if (newCommand != null)
             {
-                EnsureTabGestureRecognizer(bindable).Command = newCommand;
+                EnsureTapGestureRecognizer(bindable).Command = newCommand;
             }
         }
 
-        static void OnCommandPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        static void OnCommandParameterChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            EnsureTabGestureRecognizer(bindable).CommandParameter = newValue;
+            EnsureTapGestureRecognizer(bindable).CommandParameter = newValue;
         }
 
-        static TapGestureRecognizer EnsureTabGestureRecognizer(BindableObject bindable)
+        static TapGestureRecognizer EnsureTapGestureRecognizer(BindableObject bindable)
         {
             var view = (View)bindable;
             var tapGestureRecognizer = (TapGestureRecognizer)view.GestureRecognizers.FirstOrDefault(r => r is TapGestureRecognizer);
@@ -67,7 +67,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Xamlib.Behaviors
             return tapGestureRecognizer;
         }
 
-        static void RemoveTabGestureRecognizer(BindableObject bindable)
+        static void RemoveTapGestureRecognizer(BindableObject bindable)
         {
             var view = (View)bindable;
             var tapGestureRecognizer = (TapGestureRecognizer)view.GestureRecognizers.FirstOrDefault(r => r is TapGestureRecognizer);

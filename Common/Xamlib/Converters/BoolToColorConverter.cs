@@ -18,9 +18,9 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Xamlib.Converters
             var truetyColor = Color.Red;
             var falsyColor = Color.Default;
 
-            if (parameter is string parameter1 && !string.IsNullOrEmpty(parameter1))
+            if (parameter is string colorsText && !string.IsNullOrEmpty(colorsText))
             {
-                var arr = parameter1.Split('|');
+                var arr = colorsText.Split('|');
                 truetyColor = GetColor(arr[0].Trim());
                 if (arr.Length >= 2)
                 {

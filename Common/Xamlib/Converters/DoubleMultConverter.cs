@@ -20,8 +20,8 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Xamlib.Converters
             }
             if (value is double dbl)
             {
-                if (parameter is string parameter1 && parameter1.Length > 0 && double.TryParse(
-                    parameter1,
+                if (parameter is string factorText && factorText.Length > 0 && double.TryParse(
+                    factorText,
                     NumberStyles.AllowDecimalPoint,
                     CultureInfo.InvariantCulture,
                     out var factor))
