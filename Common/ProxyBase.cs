@@ -251,12 +251,12 @@ namespace SOLRELIO.GalreVik.Mobile.Common
             if (isCodeBarLot)
             {
                 var data = new { artLot.CodeVentil1, artLot.CodeVentil2, artLot.CodeVentil3, artLot.NumSerie, artLot.NumLot, CodeBar = codeBar };
-                var _ = await webApiClient.PostAsync<ArtIdRefVentilLot>($"{DossierName}/articles/{artLot.IdArticle}/lots", data);
+                await webApiClient.PostAsync<ArtIdRefVentilLot>($"{DossierName}/articles/{artLot.IdArticle}/lots", data);
             }
             else
             {
                 var data = new { CodeBar = codeBar };
-                var _ = await webApiClient.PostAsync<ArtCleInfoDto>($"{DossierName}/articles/{artLot.IdArticle}/cles", data);
+                await webApiClient.PostAsync<ArtCleInfoDto>($"{DossierName}/articles/{artLot.IdArticle}/cles", data);
             }
         }
 
@@ -264,7 +264,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common
         {
             var data = new { resourcetype, keys = id.ToString() };
             var webApiClient = new WebApiClient(EndPointUrl);
-            var _ = await webApiClient.PostAsync<string>($"{DossierName}/printjobs", data);
+            await webApiClient.PostAsync<string>($"{DossierName}/printjobs", data);
         }
     }
 }

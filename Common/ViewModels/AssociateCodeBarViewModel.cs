@@ -419,8 +419,6 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
 
             try
             {
-                IVentilation ventil = this;
-
                 ISerialLot lastSerialLot = new SerialLot();        // SerialLot : saisie précédente
                 lastSerialLot.SetSerialLot(this);
 
@@ -433,7 +431,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
                 };
 
                 // Demander à l'utilisateur
-                ISerialLot newSerialLot = await _artVentilController.EditSerialLotDialog(_idArticle, ventil, lastSerialLot, null, options: options);
+                ISerialLot newSerialLot = await _artVentilController.EditSerialLotDialog(_idArticle, this, lastSerialLot, null, options: options);
 
                 // Si l'utilisateur ok
                 if (newSerialLot != null)

@@ -7,7 +7,6 @@ using Prism.Navigation;
 using Prism.Services;
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 
 #pragma warning disable CS1998
@@ -45,7 +44,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
                     {
                         string formatedToken = token.Trim().ToLower().Replace(" ", string.Empty);
                         query = query.Where(c =>
-                            c.RefArticle.StartsWith(formatedToken, true, (CultureInfo)null) ||
+                            c.RefArticle.StartsWith(formatedToken, true, null) ||
                             c.CodeVentil1.ToLower().Replace(" ", string.Empty).StartsWith(formatedToken) ||
                             c.CodeVentil2.ToLower().Replace(" ", string.Empty).StartsWith(formatedToken) ||
                             c.CodeVentil3.ToLower().Replace(" ", string.Empty).StartsWith(formatedToken) ||

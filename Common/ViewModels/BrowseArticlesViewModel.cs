@@ -52,7 +52,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
             Articles = new RangeObservableCollection<ArticleListItem>();
 			_articleVentilController = articleVentilController;
             _appSettings = appSettings;
-            _proxy = (ProxyBase)(object)proxy;
+            _proxy = (ProxyBase)proxy;
         }
 
         DelegateCommand<string> _filterCommand;

@@ -7,7 +7,6 @@ using Prism.Navigation;
 using Prism.Services;
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -46,8 +45,8 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
                     foreach (var token in tokens)
                     {
                         query = query.Where(c =>
-                            c.CodeStock.StartsWith(token.Trim(), true, (CultureInfo)null) ||
-                            c.CodeCasier.StartsWith(token.Trim(), true, (CultureInfo)null));
+                            c.CodeStock.StartsWith(token.Trim(), true, null) ||
+                            c.CodeCasier.StartsWith(token.Trim(), true, null));
                     }
                     Casiers = query.ToList();
                 }

@@ -341,7 +341,6 @@ namespace GarmeLio.ViewModels
 			Message = null;
 			try
 			{
-				IVentilation ventil = _localStore;
 				var serLot = _mapper.Map<SerialLot>(_localStore);
 				var opts = new SerialLotOptions()
 				{
@@ -352,7 +351,7 @@ namespace GarmeLio.ViewModels
 				};
 
 				ISerialLot result =
-					await _artVentilController.EditSerialLotDialog(_localStore.IdArticle, ventil, serLot, null, opts);
+					await _artVentilController.EditSerialLotDialog(_localStore.IdArticle, _localStore, serLot, null, opts);
 				if (result != null)
 				{
 					_mapper.Map(result, _localStore); //update the local store with the new serial lot
@@ -412,7 +411,7 @@ namespace GarmeLio.ViewModels
 			Message = null;
 			try
 			{
-				using (var runcursor = new RunningCursor(this))
+				using (new RunningCursor(this))
 				{
 					await _proxy.PrintLabel(_localStore.IdArticle, "ArticleLabel");
 				}

@@ -1,5 +1,3 @@
-#pragma warning disable 1591
-
 namespace GarmeLio.Views {
     
     
@@ -7,13 +5,12 @@ namespace GarmeLio.Views {
         
         public LoginPage() {
             this.InitializeComponent();
-            this.UserNameEntry.Completed += new System.EventHandler((object sender, System.EventArgs e) => {
+            this.UserNameEntry.Completed += (sender, e) => {
                     PasswordEntry.Focus();
-                });
-            PasswordEntry.Completed += new System.EventHandler((object sender, System.EventArgs e) => {
+                };
+            PasswordEntry.Completed += (sender, e) => {
                     ((ViewModels.LoginViewModel)BindingContext).SignInCommand.Execute();
-                });
+                };
         }
     }
 }
-#pragma warning restore 1591

@@ -241,7 +241,7 @@ namespace SOLRELIO.Sys.Special
             return (char)(tableStart + DigitOf(text, index));
         }
         private static int DigitOf(string text, int index) {
-            return (int)text[index] - '0';
+            return text[index] - '0';
         }
         #endregion
     }
