@@ -32,7 +32,7 @@ namespace GarmeLio
 
             _commonStartup.OnInitialized();
 
-            await NavigationService.Navigate2AbsAsync("StartPage");
+            await NavigationService.Navigate2AbsAsync(ViewNames.Start);
         }
 
         protected override void RegisterTypes(IContainerRegistry containerRegistry) {

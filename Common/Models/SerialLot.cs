@@ -4,5 +4,5 @@ public class SerialLot : ISerialLot
     public string NumSerie { get; set; } = string.Empty;
     public string NumLot { get; set; } = string.Empty;
 
-    public static readonly SerialLot Ignore = new() { NumSerie = "-i", NumLot = "-i" };
+    public static readonly SerialLot Ignore = new() { NumSerie = ProxyBase.IgnoreParamValue, NumLot = ProxyBase.IgnoreParamValue };
 }

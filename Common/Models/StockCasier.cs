@@ -4,7 +4,7 @@ public class StockCasier : IStockCasier
     public string CodeStock { get; set; } = string.Empty;
     public string CodeCasier { get; set; } = string.Empty;
 
-    public static readonly StockCasier Ignore = new() { CodeStock = "-i", CodeCasier = "-i" };
+    public static readonly StockCasier Ignore = new() { CodeStock = ProxyBase.IgnoreParamValue, CodeCasier = ProxyBase.IgnoreParamValue };
 
     public string Text => AppHelpers.FormatHelper.CasierText(CodeStock, CodeCasier);
 }

@@ -5,7 +5,7 @@ public class Ventilation : IVentilation
     public string CodeVentil2 { get; set; } = string.Empty;
     public string CodeVentil3 { get; set; } = string.Empty;
 
-    public static readonly Ventilation Ignore = new() { CodeVentil1 = "-i", CodeVentil2 = "-i", CodeVentil3 = "-i" };
+    public static readonly Ventilation Ignore = new() { CodeVentil1 = ProxyBase.IgnoreParamValue, CodeVentil2 = ProxyBase.IgnoreParamValue, CodeVentil3 = ProxyBase.IgnoreParamValue };
 
     public string Text => AppHelpers.FormatHelper.VentilText(CodeVentil1, CodeVentil2, CodeVentil3);
 }

@@ -347,7 +347,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
             try
             {
                 var parameters = new NavigationParameters { { "GetVentilSerLot", true } };
-                await NavigationService.Navigate2Async("BrowseArticlesPage", parameters);
+                await NavigationService.Navigate2Async(ViewNames.BrowseArticles, parameters);
             }
             catch (Exception ex)
             {
@@ -471,7 +471,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
                 await _proxy.AssociateCodeBar(lot, CodeBar, IsVentil || SerLotRequis);
 
                 NavigationParameters parameters = new NavigationParameters
-                    { { "Source", "AssociateCodeBarPage" }, { "ArticleLot", lot } };
+                    { { "Source", ViewNames.AssociateCodeBar }, { "ArticleLot", lot } };
                 await NavigationService.GoBackAsync(parameters);
             }
             catch (Exception ex)

@@ -104,7 +104,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
             {
                 if (selectedArticle != null)
                 {
-                    var navigationParams = new NavigationParameters{{ "Source", "BrowseArticlesPage" }};
+                    var navigationParams = new NavigationParameters{{ "Source", ViewNames.BrowseArticles }};
                     if (_getVentilSerLot)
                     {
                         var artInfo = await _proxy.GetArticleByIdAsync(selectedArticle.Id);

@@ -72,7 +72,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
                 {
                     var navigationParams = new NavigationParameters
                     {
-                        { "Source", "BrowseCasiersPage" },
+                        { "Source", ViewNames.BrowseCasiers },
                         { "CasierKey", selectedCasier }
                     };
                     await NavigationService.GoBackAsync(navigationParams);

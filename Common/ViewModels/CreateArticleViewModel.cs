@@ -206,7 +206,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.ViewModels
                 };
                 var navigationParams = new NavigationParameters
                 {
-                    {"Source", "CreateArticlePage"},
+                    {"Source", ViewNames.CreateArticle},
                     {"ArticleLot", artLot}
                 };
                 await NavigationService.GoBackAsync(navigationParams);

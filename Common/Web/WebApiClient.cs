@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Net.Sockets;
 using Xamarin.Essentials.Interfaces;
 using Xamarin.Forms;
 
@@ -225,18 +226,18 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Web
             {
                 return new UserMessageException(string.Format(errorTemplate, Resources.ErrInvalidAddress));
             }
-            if (ex.InnerException is System.Net.Sockets.SocketException innerException)
+            if (ex.InnerException is SocketException innerException)
             {
                 var code = innerException.ErrorCode;
                 switch (code)
                 {
-                    case 10013: return new UserMessageException(string.Format(errorTemplate, Resources.ErrPermissionDenied), code);
-                    case 10014: return new UserMessageException(string.Format(errorTemplate, Resources.ErrBadAddress), code);
-                    case 10035: return new UserMessageException(string.Format(errorTemplate, Resources.ErrResourceUnavailable), code);
-                    case 10050:
-                    case 10051:
-                    case 10052: return new UserMessageException(string.Format(errorTemplate, Resources.ErrNetworkConnection), code);
-                    case 11001: return new UserMessageException(string.Format(errorTemplate, Resources.ErrServerNotFound), code);
+                    case (int)SocketError.AccessDenied: return new UserMessageException(string.Format(errorTemplate, Resources.ErrPermissionDenied), code);
+                    case (int)SocketError.Fault: return new UserMessageException(string.Format(errorTemplate, Resources.ErrBadAddress), code);
+                    case (int)SocketError.WouldBlock: return new UserMessageException(string.Format(errorTemplate, Resources.ErrResourceUnavailable), code);
+                    case (int)SocketError.NetworkDown:
+                    case (int)SocketError.NetworkUnreachable:
+                    case (int)SocketError.NetworkReset: return new UserMessageException(string.Format(errorTemplate, Resources.ErrNetworkConnection), code);
+                    case (int)SocketError.HostNotFound: return new UserMessageException(string.Format(errorTemplate, Resources.ErrServerNotFound), code);
                     default: return new UserMessageException(string.Format(errorTemplate, $"{innerException.Message} ({code})"), code);
                 }
             }
@@ -254,7 +255,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Web
             {
                 case System.Net.HttpStatusCode.NotFound:
                     string strCt404 = await responseMessage.Content.ReadAsStringAsync();
-                    var response404 = FormatResponse(strCt404, 404);
+                    var response404 = FormatResponse(strCt404, (int)System.Net.HttpStatusCode.NotFound);
                     if (nullOnEntityNotFound && response404.Code == 1004)
                     {
                         return false;
@@ -262,7 +263,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Web
                     throw new UserMessageException($"{Resources.HttpErrNotFound} {response404.Message}", response404.Code);
                 case System.Net.HttpStatusCode.BadRequest:
                     string strCt400 = await responseMessage.Content.ReadAsStringAsync();
-                    var response400 = FormatResponse(strCt400, 400);
+                    var response400 = FormatResponse(strCt400, (int)System.Net.HttpStatusCode.BadRequest);
                     throw new UserMessageException($"{Resources.HttpErrBadRequest} {response400.Message}", response400.Code);
                 case System.Net.HttpStatusCode.Unauthorized:
                 case System.Net.HttpStatusCode.Forbidden:

@@ -222,7 +222,7 @@ namespace GarmeLio.ViewModels
                     var casierListItems = Mapper.Map<List<CasierListItem>>(casierListItemDtos);
 
                     var parameters = new NavigationParameters { { "Casiers", casierListItems } };
-                    await NavigationService.Navigate2Async("BrowseCasiersPage", parameters);
+                    await NavigationService.Navigate2Async(ViewNames.BrowseCasiers, parameters);
                 }
             }
             catch (Exception ex)

@@ -38,7 +38,7 @@ namespace GarmeLio.ViewModels
 
         protected override Task NavigateToNextPage()
         {
-            return NavigationService.Navigate2Async("CasierToPage");
+            return NavigationService.Navigate2Async(ViewNames.CasierTo);
         }
     }
 }

@@ -39,7 +39,7 @@ namespace GarmeLio.ViewModels
 
         protected override Task NavigateToNextPage()
         {
-            return NavigationService.Navigate2Async("ConfirmationPage");
+            return NavigationService.Navigate2Async(ViewNames.Confirmation);
         }
     }
 }
