@@ -1,4 +1,4 @@
-// What the C# 10 files under GalreVik/…/NetStd and NetStd/ take for granted.
+// What the library's C# 10 files (file-scoped namespaces) take for granted.
 global using System;
 global using System.Collections.Generic;
 global using SOLRELIO.GalreVik.Mobile.Common.Models;

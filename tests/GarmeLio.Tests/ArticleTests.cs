@@ -4,7 +4,7 @@ using Xunit;
 
 namespace GarmeLio.Tests
 {
-    /// <summary>Jobs 5-9: the article page.</summary>
+    /// <summary>The article page.</summary>
     public class ArticleTests
     {
         [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace GarmeLio.Tests
 {
-    /// <summary>Jobs 18-20: create an article, associate a barcode, browse article variants.</summary>
+    /// <summary>Create an article, associate a barcode, browse article variants.</summary>
     public class CreateAssociateTests
     {
         [Fact]

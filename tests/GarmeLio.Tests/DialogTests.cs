@@ -2,7 +2,7 @@ using Xunit;
 
 namespace GarmeLio.Tests
 {
-    /// <summary>Jobs 10-12: ventilation and serial/lot dialogs.</summary>
+    /// <summary>Ventilation and serial/lot dialogs.</summary>
     public class DialogTests
     {
         static Device Search(string text)

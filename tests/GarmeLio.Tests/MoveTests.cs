@@ -4,7 +4,7 @@ using Xunit;
 
 namespace GarmeLio.Tests
 {
-    /// <summary>Jobs 13-17: source and destination casiers, confirmation, change a casier's stock.</summary>
+    /// <summary>Stock moves: source and destination casiers, confirmation, change a casier's stock.</summary>
     public class MoveTests
     {
         static Device Moving(string reference, int qu)

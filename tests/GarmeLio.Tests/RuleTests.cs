@@ -14,7 +14,7 @@ using Xunit;
 
 namespace GarmeLio.Tests
 {
-    /// <summary>Rules the jobs rest on, through the project's own code.</summary>
+    /// <summary>The rules that the pages rest on, through the project's own code.</summary>
     public class RuleTests
     {
         [Theory]

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace GarmeLio.Tests
 {
-    /// <summary>Jobs 1-4: start, app settings, sign in, home.</summary>
+    /// <summary>Start, app settings, sign in, home.</summary>
     public class StartSignInTests
     {
         [Fact]
