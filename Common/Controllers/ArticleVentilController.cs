@@ -146,7 +146,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Controllers
                     null,
                     Resources.AssociateCbToArt, Resources.CreateArticle);
 
-                if (action != Resources.Cancel)
+                if (action != null && action != Resources.Cancel)
                 {
                     var viewName = action == Resources.AssociateCbToArt ? ViewNames.AssociateCodeBar : ViewNames.CreateArticle;
                     var navParameters = new NavigationParameters

@@ -47,8 +47,8 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Web
         {
             try
             {
-                var client = CreateHttpClient();
-                var responseMessage = await client.GetAsync(uri);
+                using var client = CreateHttpClient();
+                using var responseMessage = await client.GetAsync(uri);
                 var ok = await EnsureSuccessStatusCode(responseMessage, nullOnEntityNotFound);
                 if (!ok) return default;
                 return JsonConvert.DeserializeObject<T>(await responseMessage.Content.ReadAsStringAsync());
@@ -62,7 +62,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Web
         public async Task<T> GetAsync<T>(string uri, object model, bool nullOnEntityNotFound = false)
         {
             var content = new StringContent(JsonConvert.SerializeObject(model), Encoding.UTF8, "application/json");
-            var httpMessage = new HttpRequestMessage
+            using var httpMessage = new HttpRequestMessage
             {
                 Method = HttpMethod.Get,
                 RequestUri = new Uri(uri, UriKind.Relative),
@@ -70,8 +70,8 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Web
             };
             try
             {
-                var client = CreateHttpClient();
-                var responseMessage = await client.SendAsync(httpMessage);
+                using var client = CreateHttpClient();
+                using var responseMessage = await client.SendAsync(httpMessage);
                 var ok = await EnsureSuccessStatusCode(responseMessage, nullOnEntityNotFound);
                 if (!ok) return default;
                 return JsonConvert.DeserializeObject<T>(await responseMessage.Content.ReadAsStringAsync());
@@ -87,8 +87,8 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Web
             var content = new StringContent(JsonConvert.SerializeObject(model), Encoding.UTF8, "application/json");
             try
             {
-                var client = CreateHttpClient();
-                var responseMessage = await client.PostAsync(uri, content);
+                using var client = CreateHttpClient();
+                using var responseMessage = await client.PostAsync(uri, content);
                 await EnsureSuccessStatusCode(responseMessage, false);
                 return JsonConvert.DeserializeObject<T>(await responseMessage.Content.ReadAsStringAsync());
             }
@@ -103,8 +103,8 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Web
             var content = new StringContent(JsonConvert.SerializeObject(model), Encoding.UTF8, "application/json");
             try
             {
-                var client = CreateHttpClient();
-                var responseMessage = await client.PutAsync(uri, content);
+                using var client = CreateHttpClient();
+                using var responseMessage = await client.PutAsync(uri, content);
                 await EnsureSuccessStatusCode(responseMessage, false);
                 return JsonConvert.DeserializeObject<T>(await responseMessage.Content.ReadAsStringAsync());
             }
@@ -119,8 +119,8 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Web
             var content = new StringContent(JsonConvert.SerializeObject(model), Encoding.UTF8, "application/json");
             try
             {
-                var client = CreateHttpClient();
-                var responseMessage = await client.PatchAsync(uri, content);
+                using var client = CreateHttpClient();
+                using var responseMessage = await client.PatchAsync(uri, content);
                 await EnsureSuccessStatusCode(responseMessage, false);
                 return JsonConvert.DeserializeObject<T>(await responseMessage.Content.ReadAsStringAsync());
             }
@@ -134,8 +134,8 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Web
         {
             try
             {
-                var client = CreateHttpClient();
-                var responseMessage = await client.DeleteAsync(uri);
+                using var client = CreateHttpClient();
+                using var responseMessage = await client.DeleteAsync(uri);
                 await EnsureSuccessStatusCode(responseMessage, false);
                 return JsonConvert.DeserializeObject<T>(await responseMessage.Content.ReadAsStringAsync());
             }
@@ -196,7 +196,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Web
                 httpClient.DefaultRequestHeaders.Add("UserName", userName);
                 httpClient.DefaultRequestHeaders.Add("UserLang", lang);
                 httpClient.BaseAddress = new Uri(_baseAddress);
-                var responseMessage = await httpClient.PostAsync(uri, content);
+                using var responseMessage = await httpClient.PostAsync(uri, content);
                 if(responseMessage.StatusCode == System.Net.HttpStatusCode.Unauthorized)
                 {
                     throw new UserMessageException(Resources.SignInFailed);

@@ -6,6 +6,7 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Xamlib
     public class RunningCursor : IDisposable
     {
         private readonly IRunningAware _runningAware;
+        private readonly object _lock = new object();
         private Timer _timer;
 
         public RunningCursor(IRunningAware runningAware)
@@ -14,17 +15,20 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Xamlib
             _runningAware.IsRunning = true;
             // Si le chargement dure (plus de 500ms) on met en fond //
             _timer = new Timer(500);
-            _timer.Elapsed += (o, i) => { _runningAware.IsLongRunning = true; };
+            _timer.Elapsed += (o, i) => { lock (_lock) { if (_timer != null) _runningAware.IsLongRunning = true; } };
             _timer.Start();
         }
 
         public void Dispose()
         {
-            _timer?.Stop();
-            _timer?.Dispose();
-            _timer = null;
-            _runningAware.IsRunning = false;
-            _runningAware.IsLongRunning = false;
+            lock (_lock)
+            {
+                _timer?.Stop();
+                _timer?.Dispose();
+                _timer = null;
+                _runningAware.IsRunning = false;
+                _runningAware.IsLongRunning = false;
+            }
         }
     }
 }

@@ -39,6 +39,9 @@ namespace GarmeLio.Tests
             device.Do("answer Annuler");
             Assert.Contains("=== Article ===", device.Screen);
             Assert.DoesNotContain("--- alert ---", device.Screen);
+            device.Do("scan 3760123450980");
+            device.Do("back");
+            Assert.Contains("=== Article ===", device.Screen);
 
             device.Enter("(Rechercher un article)", "vis");
             Assert.Contains("=== Sélectionner un article ===", device.Screen);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Globalization;
@@ -8,6 +9,7 @@ using SOLRELIO.GalreVik.Mobile.Common.Formatters;
 using SOLRELIO.GalreVik.Mobile.Common.Models;
 using SOLRELIO.GalreVik.Mobile.Common.ViewModels;
 using SOLRELIO.GalreVik.Mobile.Common.Web;
+using SOLRELIO.Sys.Collections.ObjectModel;
 using SOLRELIO.Sys.Special;
 using SOLRELIO.Sys.Validation;
 using Xunit;
@@ -62,6 +64,22 @@ namespace GarmeLio.Tests
             Assert.Equal("01 • A1", FormatHelper.CasierText("01", "A1"));
             Assert.Equal("01 • Non classé", FormatHelper.CasierText("01", null));
             Assert.Equal("Non classé", FormatHelper.CasierText(null, "A1"));
+        }
+
+        [Fact]
+        public void Range_collection_tells_its_new_count_and_reads_the_items_once()
+        {
+            var collection = new RangeObservableCollection<int>();
+            var counts = new List<int>();
+            ((INotifyPropertyChanged)collection).PropertyChanged += (s, e) => { if (e.PropertyName == "Count") counts.Add(collection.Count); };
+            var reads = 0;
+            collection.AddRange(Enumerable.Range(1, 3).Select(i => ++reads));
+            Assert.Equal(new[] { 1, 2, 3 }, collection);
+            Assert.Equal(new[] { 3 }, counts);
+
+            collection.ReplaceRange(Enumerable.Range(7, 2));
+            Assert.Equal(new[] { 7, 8 }, collection);
+            Assert.Equal(2, counts.Last());
         }
 
         [Fact]

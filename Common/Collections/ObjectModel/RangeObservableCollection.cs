@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using System.ComponentModel;
 
 namespace SOLRELIO.Sys.Collections.ObjectModel
 {
@@ -18,25 +19,31 @@ namespace SOLRELIO.Sys.Collections.ObjectModel
 
 
         public void AddRange(IEnumerable<T> collection) {
+            var items = new List<T>(collection);
             var list = (List<T>)Items;
             int index = list.Count;
-            list.AddRange(collection);
+            list.AddRange(items);
             var eventArgs = new NotifyCollectionChangedEventArgs(
                 NotifyCollectionChangedAction.Add,
-                new List<T>(collection),
+                items,
                 index
             );
+            OnPropertyChanged(new PropertyChangedEventArgs(nameof(Count)));
+            OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
             OnCollectionChanged(eventArgs);
         }
 
         public void ReplaceRange(IEnumerable<T> collection) {
+            var items = new List<T>(collection);
             this.Clear();
-            ((List<T>)Items).AddRange(collection);
+            ((List<T>)Items).AddRange(items);
             var eventArgs = new NotifyCollectionChangedEventArgs(
                 NotifyCollectionChangedAction.Add,
-                new List<T>(collection),
+                items,
                 0
             );
+            OnPropertyChanged(new PropertyChangedEventArgs(nameof(Count)));
+            OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
             OnCollectionChanged(eventArgs);
         }
     }

@@ -97,6 +97,8 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Xamlib.UI
             set => SetValue(ErrorProperty, value);
         }
 
+        private IValidatableBindableBase _validatable;
+
         public TextEntry()
         {
             InitializeComponent();
@@ -108,8 +110,11 @@ namespace SOLRELIO.GalreVik.Mobile.Common.Xamlib.UI
         {
             base.OnBindingContextChanged();
 
-            if (BindingContext is IValidatableBindableBase validatable)
-                validatable.ErrorsChanged += Validatable_ErrorsChanged;
+            if (_validatable != null)
+                _validatable.ErrorsChanged -= Validatable_ErrorsChanged;
+            _validatable = BindingContext as IValidatableBindableBase;
+            if (_validatable != null)
+                _validatable.ErrorsChanged += Validatable_ErrorsChanged;
         }
 
         void Validatable_ErrorsChanged(object sender, System.ComponentModel.DataErrorsChangedEventArgs e)

@@ -86,12 +86,12 @@ namespace Xamarin.Forms
 
         public async Task<bool> DisplayAlert(string title, string message, string accept, string cancel)
         {
-            var answer = await AlertRequest.Show(title, message, cancel, new[] { accept, cancel });
+            var answer = await AlertRequest.Show(title, message, new[] { accept, cancel });
             return accept != null && answer == accept;
         }
 
         public Task<string> DisplayActionSheet(string title, string cancel, string destruction, params string[] buttons)
-            => AlertRequest.Show(title, null, cancel, buttons.Append(destruction).Append(cancel));
+            => AlertRequest.Show(title, null, buttons.Append(destruction).Append(cancel));
 
         internal override IEnumerable<Element> ChildElements() => ToolbarItems;
     }
@@ -244,7 +244,6 @@ namespace Xamarin.Forms
 
         internal string Title { get; private set; }
         internal string Message { get; private set; }
-        internal string Cancel { get; private set; }
         internal IReadOnlyList<string> Buttons { get; private set; }
 
         // a new platform starts with no alert of an earlier app open
@@ -258,11 +257,11 @@ namespace Xamarin.Forms
             get { lock (OpenRequests) return OpenRequests.LastOrDefault(); }
         }
 
-        internal static Task<string> Show(string title, string message, string cancel, IEnumerable<string> buttons)
+        internal static Task<string> Show(string title, string message, IEnumerable<string> buttons)
         {
             var request = new AlertRequest
             {
-                Title = title, Message = message, Cancel = cancel,
+                Title = title, Message = message,
                 Buttons = buttons.Where(b => b != null).ToList(),
                 _wait = Dispatcher.BeginUserWait(),
             };

@@ -219,13 +219,13 @@ namespace Xamarin.Forms.Platform.Text
             refresh.IsRefreshing = true;
         }
 
-        // an open alert → its cancel button; else the top modal page, else the main page
+        // an open alert → dismissed without an answer, as the phone's back key does; else the top modal page, else the main page
         void Back()
         {
             var alert = AlertRequest.Top;
             if (alert != null)
             {
-                alert.Answer(alert.Cancel);
+                alert.Answer(null);
                 return;
             }
             var app = Application.Current ?? throw new CommandError("no application");
