@@ -187,8 +187,8 @@ namespace GarmeLio.ViewModels
                     else
                     {
                         SetCasier(selectedStockCasierQu);
-                        MapData();
                     }
+                    MapData();
                 }
             }
             catch (Exception ex)

@@ -61,6 +61,14 @@ namespace GarmeLio.Tests
             Assert.Contains("(beep)", device.Output);
             device.Enter("(Code barres du casier)", "CAS404");
             Assert.Contains("Casier inconnu : CAS404", device.Screen);
+
+            // picked from the list after another casier: the destination is cleared again
+            device.Item("01 | B1");
+            Assert.Contains("] B1\n[", device.Screen);
+            device.Item("01 | A1");
+            Assert.Contains("identiques", device.Screen);
+            Assert.DoesNotContain("] B1\n[", device.Screen);
+            Assert.Contains("button Suivant (disabled)", device.Screen);
         }
 
         [Fact]
